@@ -233,6 +233,7 @@ namespace SeldaNix.Helpers
         {
             try
             {
+                Directory.CreateDirectory(LogFileBase);
             }
             catch (Exception)
             {

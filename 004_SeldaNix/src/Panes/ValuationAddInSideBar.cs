@@ -69,6 +69,13 @@ namespace SeldaNix.Panes
         private readonly AddinModule _module;
         private readonly AllSessionVariables _allSessionVariables;
 
+        public ValuationAddInSideBar()
+        {
+            InitializeComponent();
+            _module = AddinModule.CurrentInstance;
+            _allSessionVariables = new AllSessionVariables();
+        }
+
         #region Control Event Handlers
 
         /// <summary>
@@ -160,6 +167,7 @@ namespace SeldaNix.Panes
                 }
 
                 Session.SetSessionVariables(_module);
+                InitializeSessionVariables();
                 var workingUrl = ConfigurationManager.AppSettings["WorkingURL"];
 
                 if (WebBrowser == null) return;
@@ -376,12 +384,12 @@ namespace SeldaNix.Panes
                     // The COM wrappers are released even on early return or error. _document is
                     // reassigned at the start of every call, so the released reference is not
                     // reused.
-                    if (currentRange != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(currentRange);
-                    if (currentSelection != null)
+                    if (currentRange != null && System.Runtime.InteropServices.Marshal.IsComObject(currentRange)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(currentRange);
+                    if (currentSelection != null && System.Runtime.InteropServices.Marshal.IsComObject(currentSelection))
                         System.Runtime.InteropServices.Marshal.FinalReleaseComObject(currentSelection);
-                    if (ctrl != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(ctrl);
-                    if (cc != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cc);
-                    if (_document != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(_document);
+                    if (ctrl != null && System.Runtime.InteropServices.Marshal.IsComObject(ctrl)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(ctrl);
+                    if (cc != null && System.Runtime.InteropServices.Marshal.IsComObject(cc)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cc);
+                    if (_document != null && System.Runtime.InteropServices.Marshal.IsComObject(_document)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(_document);
                 }
             }
             catch (Exception ex)

@@ -73,7 +73,7 @@ namespace SeldaNix.Helpers.Browser
                 {
                     //valuation merge field control
                     case "Valuation Merge Fields Tree":
-                        var srcValuationSidebar = new ValuationAddInSideBar();
+                        var srcValuationSidebar = ValuationAddInSideBar.Instance;
                         // Empty parts are skipped, so a value such as "~Field" inserts nothing.
                         if (mergeField != "" && category != "")
                             srcValuationSidebar.InsertValuationMergeField(category, mergeField);

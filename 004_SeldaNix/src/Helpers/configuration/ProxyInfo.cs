@@ -7,9 +7,9 @@ namespace SeldaNix.Helpers.configuration
     /// </summary>
     class ProxyInfo
     {
-        public Uri Uri;
-        public string Username;
-        public string Password;
+        public Uri Uri { get; set; }
+        public string Username { get; set; }
+        public string Password { get; set; }
 
         public override string ToString()
         {
