@@ -23,7 +23,8 @@ namespace Galsator.Common.UI
 
         public new object Clone()
         {
-            var copy = (ColumnHeaderExt)base.Clone();
+            var copy = new ColumnHeaderExt(Text, Width);
+            copy.TextAlign = TextAlign;
             copy.Visible = Visible;
             copy.Accessible = Accessible;
             return copy;

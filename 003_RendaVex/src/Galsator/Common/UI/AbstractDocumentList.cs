@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Galsator.Common.Helpers;
+using Galsator.Common.Rest.Model;
+
+namespace Galsator.Common.UI
+{
+    /// <summary>
+    /// A details list of documents: one row per FileObject with one subitem per column, a
+    /// highlighted row and a tooltip with the text of the subitem under the mouse, and sorting by
+    /// column click, which is remembered in UserSettings.
+    /// </summary>
+    public class AbstractDocumentList : ListView
+    {
+        protected ListViewItem previousHoveredItem;
+        protected ListViewItem.ListViewSubItem previousHoveredSubItem;
+        protected ToolTip listViewTip = new ToolTip();
+        protected string ext;
+
+        private static Color hoveredColor = Color.LightBlue;
+
+        /// <summary>
+        /// The number of new files the drag brings; the drop is offered only when there are any.
+        /// </summary>
+        protected virtual int countNewDraggedFiles(IDataObject data)
+        {
+            return 0;
+        }
+
+        protected override void OnDragEnter(DragEventArgs e)
+        {
+            base.OnDragEnter(e);
+            e.Effect = countNewDraggedFiles(e.Data) > 0 ? DragDropEffects.Copy : DragDropEffects.None;
+        }
+
+        /// <summary>
+        /// Replaces the rows with the given documents, their texts in Columns order, each row's Tag
+        /// its FileObject.
+        /// </summary>
+        public virtual void loadDocuments(List<FileObject> versions)
+        {
+            BeginUpdate();
+            Items.Clear();
+            foreach (FileObject file in versions)
+            {
+                var fields = new FileFieldDictionaryBuilder(file, Columns).Build();
+                var texts = new List<string>();
+                foreach (ColumnHeader column in Columns)
+                {
+                    texts.Add(fields.ContainsKey(column.Text) ? fields[column.Text] : " ");
+                }
+
+                ListViewItem item = new ListViewItem(texts.ToArray());
+                item.Tag = file;
+                Items.Add(item);
+            }
+
+            EndUpdate();
+        }
+
+        public void sort(int col, bool ascending)
+        {
+            ListViewItemSorter = new ListViewItemComparer(col, (int)(ascending ? SortOrder.Ascending : SortOrder.Descending));
+            Sort();
+        }
+
+        /// <summary>
+        /// A click on the column the list is sorted by reverses the order; a click on another
+        /// column sorts by it ascending.
+        /// </summary>
+        protected override void OnColumnClick(ColumnClickEventArgs e)
+        {
+            base.OnColumnClick(e);
+            var userSettings = UserSettings.getInstance();
+            bool ascending = e.Column != userSettings.SortDocColumn || userSettings.SortDocDirection == (int)SortOrder.Descending;
+            userSettings.SortDocColumn = e.Column;
+            userSettings.SortDocDirection = (int)(ascending ? SortOrder.Ascending : SortOrder.Descending);
+            sort(e.Column, ascending);
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            ListViewHitTestInfo info = HitTest(e.Location);
+            if (info.Item != previousHoveredItem)
+            {
+                if (previousHoveredItem != null)
+                {
+                    previousHoveredItem.BackColor = Color.Empty;
+                }
+
+                if (info.Item != null)
+                {
+                    info.Item.BackColor = hoveredColor;
+                }
+
+                previousHoveredItem = info.Item;
+            }
+
+            if (info.SubItem != previousHoveredSubItem)
+            {
+                previousHoveredSubItem = info.SubItem;
+                if (info.SubItem != null && !string.IsNullOrWhiteSpace(info.SubItem.Text))
+                {
+                    listViewTip.Show(info.SubItem.Text, this, e.X + 12, e.Y + 16);
+                }
+                else
+                {
+                    listViewTip.Hide(this);
+                }
+            }
+        }
+    }
+}
