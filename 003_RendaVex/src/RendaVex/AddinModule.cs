@@ -322,6 +322,12 @@ namespace RendaVex
 
         private void AddinModule_AddinInitialize(object sender, EventArgs e)
         {
+            if (WordApp != null)
+                Integration.createInstance(WordApp);
+            else if (ExcelApp != null)
+                Integration.createInstance(ExcelApp);
+            else if (PowerPointApp != null)
+                Integration.createInstance(PowerPointApp);
             var file = new FileInfo(Global.getAssemblyPath() + "\\log4netprops.xml");
             var settings = UserSettings.getInstance();
             var officeUrl = "https://Server.Domain/Application/outlook-office/v1/~DBAlias";

@@ -24,20 +24,23 @@ namespace RendaVex
         public static void cacheStatus(List<FileObject> documents)
         {
             if (documents == null || documents.Count == 0) return;
+            string userId = OfficeServiceImpl.GetInstance().GetCurrentUser().Id;
               
             
             foreach (var document in documents)
             {
                 Status status;
                 string name = document.Id;
-                // A document with no CheckedOut value counts as Versioned, and any other is
-                // recorded as CheckedOutByOther.
+                // A document with no CheckedOut value counts as Versioned, one the current user
+                // holds as CheckedOut, and any other is recorded as CheckedOutByOther.
                 if (document == null)
 
                     status = Status.Unversioned;
                 
                 else if (!document.CheckedOut.HasValue)
                     status = Status.Versioned;
+                else if (document.CheckedOutById == userId)
+                    status = Status.CheckedOut;
                 else
                     status = Status.CheckedOutByOther;
 
@@ -62,16 +65,25 @@ namespace RendaVex
         public static Status getVersionStatus(IOfficeService officeService, string uniqueKey, bool refresh = false)
         {
             Status status;
-            // The cached entry is used unless refresh is set or no entry exists. A
-            // NotFoundException is cached as Unversioned. Any other exception leaves the cache
+            // The cached entry is used unless refresh is set or no entry exists. A file the
+            // server does not hold is cached as Unversioned. Any other exception leaves the cache
             // unchanged and reaches the caller.
             if (!statusCache.ContainsKey(uniqueKey) | refresh)
             {
                 try
                 {
-                    if (officeService.GetFile(uniqueKey, false).CheckedOutBy == null)
+                    FileObject file = officeService.GetFile(uniqueKey, false);
+                    if (file == null)
+                    {
+                        status = Status.Unversioned;
+                    }
+                    else if (file.CheckedOutBy == null)
                     {
                         status = Status.Versioned;
+                    }
+                    else if (file.CheckedOutById == officeService.GetCurrentUser().Id)
+                    {
+                        status = Status.CheckedOut;
                     }
                     else
                     {
@@ -212,7 +224,7 @@ namespace RendaVex
 
         public static List<FileObject> getCheckedOutDocuments(IOfficeService officeService)
         {
-            return new List<FileObject>();
+            return officeService.GetCheckedOutFiles();
         }
 
         public static string checkForMatchingFilename(IOfficeService officeService, string fullName)

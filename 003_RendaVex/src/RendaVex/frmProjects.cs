@@ -795,15 +795,15 @@ namespace RendaVex
                 {
                     FolderObject folder = null;
                     var node = tvProject.SelectedNode;
-                    // Only a Matter is resolved through its FolderId. Any other tag is cast
-                    // straight to FolderObject.
+                    // A Matter is resolved through its FolderId, and any other tag as the tree
+                    // resolves it, so an Entity gives its folder.
                     if (node.Tag is Matter)
                     {
                         folder = officeService.GetFolder(((Matter)node.Tag).FolderId);
                     }
                     else
                     {
-                        folder = (FolderObject)node.Tag;
+                        folder = tvProject.GetFolderForNode(node);
                     }
 
                     new DocumentMover().moveDocuments(officeService, copiedFiles, folder, cutAction, loadDocuments, node);
@@ -962,6 +962,7 @@ namespace RendaVex
             if (documentListView.SelectedItems.Count == 1 || rightClickNode != null)
             {
                 editDocumentMetadataToolStripMenuItem.Enabled = true;
+                viewDocumentVersionHistoryToolStripMenuItem.Enabled = true;
                 if (Convert.ToBoolean(userSettings.VersionsEnabled))
                 {
                     viewDocumentVersionHistoryToolStripMenuItem.Visible = true;
@@ -1083,7 +1084,7 @@ namespace RendaVex
         private void createNewFolder(TreeNode node)
         {
             var manager = new FolderManager(officeService);
-            var parent = node.Tag is Matter ? officeService.GetFolder(((Matter)node.Tag).FolderId) : (FolderObject)node.Tag;
+            var parent = tvProject.GetFolderForNode(node);
             var nameTxt = "New Folder";
             var done = FAILED_NAME;
             // The dialog reopens, prefilled with the last name entered, for as long as

@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Galsator.Common.Helpers;
+using Galsator.Common.Rest.Model;
+using Galsator.Common.Rest.Service;
+using Galsator.Common.UI;
+using OfficeHost;
+using Xunit;
+using Word = Microsoft.Office.Interop.Word;
+
+namespace RendaVex.Tests
+{
+    /// <summary>
+    /// The first commit's slips that stopped the pane, check-in, the checked-out list and entity
+    /// folders, each followed through the add-in as the stand-in Word host loads it.
+    /// </summary>
+    [Collection("Galsator settings")]
+    public class RendaVexFaultsTests
+    {
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+
+        private static object Call(Type type, object target, string method, params object[] args)
+        {
+            try
+            {
+                return type.GetMethods(Any).Single(m => m.Name == method && m.GetParameters().Length == args.Length &&
+                    m.GetParameters().Zip(args, (p, a) => a == null || p.ParameterType.IsInstanceOfType(a)).All(x => x)).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        private static object Version(string method, params object[] args)
+        {
+            return Call(typeof(AddinModule).Assembly.GetType("RendaVex.Version"), null, method, args);
+        }
+
+        private static IEnumerable<T> All<T>(Control parent) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T) yield return (T)c;
+                foreach (var inner in All<T>(c)) yield return inner;
+            }
+        }
+
+        /// <summary>
+        /// Word loads the add-in with alice's stored token and the stand-in server's address.
+        /// </summary>
+        private static Host StartWord(DmsSession session)
+        {
+            var settings = UserSettings.getInstance();
+            settings.Url = session.Server.BaseUrl;
+            settings.AccessToken = session.Service.Login("alice", "alice-pass");
+            return new Host("word", typeof(AddinModule).Assembly);
+        }
+
+        /// <summary>
+        /// Closes every document; the host then shuts the add-in down.
+        /// </summary>
+        private static void Quit(Host host)
+        {
+            var word = (Word.Application)host.Application;
+            if (word.Documents.Count == 0)
+            {
+                host.Module.BeginShutdown();
+                return;
+            }
+            while (word.Documents.Count > 0)
+                host.Close();
+            Application.Run(host.Context);
+        }
+
+        private static string NewDocument(string name)
+        {
+            var folder = Path.Combine(TestHome.Folder, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var path = Path.Combine(folder, name);
+            File.WriteAllText(path, "");
+            return path;
+        }
+
+        /// <summary>
+        /// Runs act, answering the modal dialog of type T that it shows.
+        /// </summary>
+        private static void Answer<T>(Action act, Action<T> answer) where T : Form
+        {
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                var form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Modal);
+                if (form == null) return;
+                Application.Idle -= idle;
+                answer(form);
+            };
+            Application.Idle += idle;
+            try
+            {
+                act();
+            }
+            finally
+            {
+                Application.Idle -= idle;
+            }
+        }
+
+        private static ToolStripButton CheckInButton(Host host)
+        {
+            var form = ((Word.Application)host.Application).ActiveDocument.ActiveWindow.Form;
+            return All<ToolStrip>(form).SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Text == "Check In");
+        }
+
+        [Fact]
+        public void PaneLoadsTheTreeAfterLogin()
+        {
+            using (var session = new DmsSession())
+            {
+                var host = StartWord(session);
+                host.Open(NewDocument("notes.docx"));
+                var pane = AddinModule.CurrentInstance.frmProjects;
+
+                Assert.True(pane.tvProject.Enabled);
+                Assert.NotEmpty(pane.tvProject.Nodes);
+                Quit(host);
+            }
+        }
+
+        [Fact]
+        public void StatusTellsOwnCheckOutsSoCheckInRunsAndCleanUpKeepsThem()
+        {
+            using (var session = new DmsSession())
+            {
+                var host = StartWord(session);
+                var service = OfficeServiceImpl.GetInstance();
+                Assert.Equal(Status.CheckedOutByOther, Version("getVersionStatus", service, "DOCU_4", true));
+                Assert.Equal(Status.Unversioned, Version("getVersionStatus", service, "DOCU_404", true));
+                service.CheckOut(service.GetFile("DOCU_1", false));
+                Version("cacheStatus", new List<FileObject> { service.GetFile("DOCU_1", false), service.GetFile("DOCU_2", false) });
+                Assert.Equal(Status.CheckedOut, Version("getVersionStatus", service, "DOCU_1", false));
+                Assert.Equal(Status.Versioned, Version("getVersionStatus", service, "DOCU_2", false));
+                Assert.Equal(Status.CheckedOut, Version("getVersionStatus", service, "DOCU_1", true));
+
+                var path = (string)Version("retrieveDocument", service, "DOCU_1");
+                var free = (string)Version("retrieveDocument", service, "DOCU_2");
+                Version("cleanUp", service);
+                Assert.True(File.Exists(path));
+                Assert.False(File.Exists(free));
+
+                host.Open(path);
+                Assert.True(CheckInButton(host).Enabled);
+                Answer<frmVersion>(CheckInButton(host).PerformClick, dialog =>
+                {
+                    All<TextBox>(dialog).Single().Text = "Signed copy";
+                    All<Button>(dialog).Single(b => b.Text == "OK").PerformClick();
+                });
+
+                Assert.Null(service.GetFile("DOCU_1", false).CheckedOutBy);
+                Assert.Equal("Signed copy", service.GetVersions("DOCU_1").First().VersionComment);
+                Assert.False(CheckInButton(host).Enabled);
+                Quit(host);
+            }
+        }
+
+        [Fact]
+        public void CheckedOutListHoldsTheUsersCheckOutsAndMatchesTheirNames()
+        {
+            using (var session = new DmsSession())
+            {
+                var service = session.LogIn();
+                service.CheckOut(service.GetFile("DOCU_5", false));
+
+                var listed = (List<FileObject>)Version("getCheckedOutDocuments", service);
+                Assert.Equal(new[] { "DOCU_5" }, listed.Select(f => f.Id));
+                Assert.Equal("DOCU_5", Version("checkForMatchingFilename", service, NewDocument("Statement of Claim.docx")));
+            }
+        }
+
+        [Fact]
+        public void AddinStartCreatesTheIntegrationAndItsWorkingFolders()
+        {
+            using (var session = new DmsSession())
+            {
+                // A started Office process has no Integration yet; earlier tests here made one.
+                var integration = typeof(AddinModule).Assembly.GetType("RendaVex.Integration");
+                integration.GetField("instance", Any).SetValue(null, null);
+                if (Directory.Exists(Global.WorkingPath))
+                    Directory.Delete(Global.WorkingPath, true);
+
+                var host = StartWord(session);
+
+                Assert.NotNull(Call(integration, null, "getInstance"));
+                Assert.Same(host.Application, TCDataStore.applicationWord);
+                Assert.True(Directory.Exists(Global.WorkingPath + "Galsator"));
+                Quit(host);
+            }
+        }
+
+        [Fact]
+        public void VersionHistoryIsEnabledAgainWhenOneDocumentIsSelected()
+        {
+            using (var session = new DmsSession())
+            {
+                var host = StartWord(session);
+                host.Open(NewDocument("history.docx"));
+                var pane = AddinModule.CurrentInstance.frmProjects;
+                var history = pane.cmsDocumentListview.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "View Document Version History");
+                var item = pane.documentListView.Items.Add("Engagement Letter.docx");
+                item.Tag = OfficeServiceImpl.GetInstance().GetFile("DOCU_1", false);
+
+                Call(typeof(frmProjects), pane, "cmsDocumentListview_Opening", pane.cmsDocumentListview, new CancelEventArgs());
+                Assert.False(history.Enabled);
+                item.Selected = true;
+                Call(typeof(frmProjects), pane, "cmsDocumentListview_Opening", pane.cmsDocumentListview, new CancelEventArgs());
+                Assert.True(history.Enabled);
+                Quit(host);
+            }
+        }
+
+        [Fact]
+        public void EntityNodeTakesSubFoldersAndPastedDocuments()
+        {
+            using (var session = new DmsSession())
+            {
+                var host = StartWord(session);
+                host.Open(NewDocument("entity.docx"));
+                var pane = AddinModule.CurrentInstance.frmProjects;
+                var service = OfficeServiceImpl.GetInstance();
+                var entity = service.GetEntities(service.GetEntityFilters().Single(), 10, 1).Items.Single(e => e.Name == "Acme Corp");
+                var node = pane.tvProject.Nodes.Add("Acme Corp");
+                node.Tag = entity;
+                pane.tvProject.SelectedNode = node;
+
+                pane.copiedFiles.Add(service.GetFile("DOCU_1", false));
+                Call(typeof(frmProjects), pane, "documentListView_OnKeyDown", pane.documentListView, new KeyEventArgs(Keys.Control | Keys.V));
+                Answer<Form>(() => Call(typeof(frmProjects), pane, "createNewFolderStripMenuItem_Click", null, EventArgs.Empty), dialog =>
+                {
+                    All<TextBox>(dialog).Single().Text = "Minutes";
+                    All<Button>(dialog).First(b => b.Text == "OK").PerformClick();
+                });
+
+                var folder = service.GetFolder(entity.FolderId);
+                Assert.Contains("Engagement Letter.docx", service.GetFiles(folder).Select(f => f.Name));
+                Assert.Contains("Minutes", service.GetSubFolders(folder).Select(f => f.Name));
+                Quit(host);
+            }
+        }
+    }
+}
