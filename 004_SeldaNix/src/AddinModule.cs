@@ -43,6 +43,7 @@ namespace SeldaNix
         private ImageList iconImageList;
         private ADXWordAppEvents adxWordEvents;
         private ValuationAddInSideBar sideBar;
+        private bool sideBarLoaded;
         private IContainer components;
 
         public AddinModule()
@@ -309,11 +310,16 @@ namespace SeldaNix
 
         private void ShowSideBar()
         {
-            var loaded = sideBar != null;
-            sideBar = ValuationAddInSideBar.Instance;
+            if (sideBar == null)
+            {
+                sideBar = ValuationAddInSideBar.Instance;
+                sideBar.Load += (s, e) => sideBarLoaded = true;
+            }
+            sideBarLoaded = false;
             ShowTaskPane(sideBar);
-            // The first showing loads the panel through its Load event.
-            if (loaded) sideBar.LoadForm();
+            // Showing raises the panel's Load event, which loads it, the first time (under Mono
+            // also each time it moves to another window); otherwise it is loaded here.
+            if (!sideBarLoaded) sideBar.LoadForm();
         }
 
         private void ReloadSideBar()

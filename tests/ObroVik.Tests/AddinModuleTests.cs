@@ -14,6 +14,9 @@ using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
 using Word = Microsoft.Office.Interop.Word;
 
+// Mono's Windows Forms is not thread-safe: test classes that open windows run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ObroVik.Tests
 {
   [ProgId("ObroVik.Tests.TestAddinModule")]
@@ -170,6 +173,24 @@ namespace ObroVik.Tests
       Assert.True(pane.IsDisposed);
       Assert.Equal(1, TestAddinModule.Log.Count(l => l == "beforeDestroy"));
       first.Close();
+      Application.Run(host.Context);
+    }
+
+    [Fact]
+    public void WordTaskPane_OutlivesTheWindowItWasDockedIn()
+    {
+      var host = new Host("word", typeof(TestAddinModule).Assembly);
+      var word = (Word.Application)host.Application;
+      var pane = new ObroVik.WD.ADXWordTaskPane();
+      word.Documents.Open(NewFile("a.docx"));
+      host.Module.ShowTaskPane(pane);
+      host.Close();
+
+      Assert.False(pane.IsDisposed);
+      var second = word.Documents.Open(NewFile("b.docx"));
+      host.Module.ShowTaskPane(pane);
+      Assert.Same(second.ActiveWindow.Form, pane.Parent);
+      host.Close();
       Application.Run(host.Context);
     }
 

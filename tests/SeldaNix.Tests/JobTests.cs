@@ -93,6 +93,7 @@ namespace SeldaNix.Tests
             _word.NewDocument((P.GUID, Session.Instance.GUID), (P.ProfitEntitiesID, "101"), (P.ReportID, "501"), (P.DataSetID, "9002"));
             Button("Side Panel").Click();
             Assert.Contains(pane.Controls.OfType<WebBrowser>(), b => b.Visible);
+            Assert.False(pane.Controls["NotLoggedInLabel"].Visible);
             var variables = Session.GetDataSetAndValuationType();
             Assert.Equal(new[] {"101", "1001", "501", "9002", "Draft"},
                          new[] {variables.ProfitEntitiesID, variables.EntityID, variables.ReportID, variables.DataSetID, variables.DataSessionType});

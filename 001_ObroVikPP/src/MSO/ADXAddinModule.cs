@@ -157,10 +157,16 @@ namespace ObroVik.MSO
     }
 
     /// <summary>
-    /// A host window is closing: its task pane instances are destroyed.
+    /// A host window is closing: its task pane instances are destroyed, and the Word task pane
+    /// forms docked in it are taken out, so that they outlive the window.
     /// </summary>
     public void CloseWindow(IntPtr window)
     {
+      var host = Control.FromHandle(window);
+      foreach (var wordPane in host?.Controls.OfType<ADXWordTaskPane>().ToList() ?? Enumerable.Empty<ADXWordTaskPane>())
+      {
+        wordPane.Undock();
+      }
       foreach (var pane in this.TaskPanes)
       {
         var instance = pane.Find(window);

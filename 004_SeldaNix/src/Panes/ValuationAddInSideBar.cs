@@ -157,14 +157,16 @@ namespace SeldaNix.Panes
                 _guid = interopUtils.GetBrimerexProperty(_module,
                                                           DrataRenEnums.WdDocumentProperties.GUID);
 
-                // With no GUID, the prompt label stays visible and the browser is never created or
-                // navigated.
+                // With no GUID, the prompt label shows and the browser is not navigated; one left
+                // from another document is hidden.
                 if (_guid == string.Empty)
                 {
                     NotLoggedInLabel.Visible = true;
+                    if (_webBrowser != null) _webBrowser.Visible = false;
                     loadingGif.Hide();
                     return;
                 }
+                NotLoggedInLabel.Visible = false;
 
                 Session.SetSessionVariables(_module);
                 InitializeSessionVariables();

@@ -55,7 +55,7 @@ namespace OfficeHost
         default:
           throw new ArgumentException("Unknown application: " + appName);
       }
-      var moduleType = addin.GetTypes().First(t => typeof(ADXAddinModule).IsAssignableFrom(t) && !t.IsAbstract &&
+      var moduleType = this.Types().First(t => typeof(ADXAddinModule).IsAssignableFrom(t) && !t.IsAbstract &&
           (t.GetCustomAttribute<ProgIdAttribute>() != null ||
            t.GetMethods(BindingFlags.Public | BindingFlags.Static).Any(m => m.GetCustomAttribute<ComRegisterFunctionAttribute>() != null)));
       this.Module = (ADXAddinModule)Activator.CreateInstance(moduleType);
@@ -107,9 +107,24 @@ namespace OfficeHost
     /// </summary>
     public object CreateObject(string progId)
     {
-      var type = this.addin.GetTypes().First(t =>
+      var type = this.Types().First(t =>
           t.GetCustomAttribute<ProgIdAttribute>()?.Value == progId || t.FullName == progId);
       return Activator.CreateInstance(type);
+    }
+
+    /// <summary>
+    /// The add-in's types that load here; types built on frameworks Mono lacks (WPF) are left out.
+    /// </summary>
+    private IEnumerable<Type> Types()
+    {
+      try
+      {
+        return this.addin.GetTypes();
+      }
+      catch (ReflectionTypeLoadException ex)
+      {
+        return ex.Types.Where(t => t != null);
+      }
     }
 
     public void Save()
@@ -158,6 +173,9 @@ namespace OfficeHost
           form.Controls.Add(RibbonRow.Create(tab, this.ribbon));
         }
         form.Controls.Add(this.CreateMenu());
+        // The ribbon and the menu keep the top of the window; the add-in's panes dock below them.
+        var bars = form.Controls.Cast<Control>().Where(c => c.Dock == DockStyle.Top).ToList();
+        form.ControlAdded += (s, e) => bars.ForEach(b => b.SendToBack());
         form.FormClosed += (s, e) =>
         {
           this.windows.Remove(form);

@@ -346,6 +346,7 @@ namespace Microsoft.Office.Interop.Word
         }
       }
       this.Saved = true;
+      this.ActiveWindow.Refresh();
     }
 
     internal void Changed()
