@@ -295,5 +295,28 @@ namespace RendaVex.Tests
                 Assert.Empty(session.Handled);
             }
         }
+
+        [Fact]
+        public void SettingsFetchedByTheLoginThatA401StartsAreReturned()
+        {
+            using (var session = new DmsSession())
+            {
+                IOfficeService service = null;
+                OfficeServiceImpl.Init("stale", session.Server.BaseUrl, new ProxyParams(), "galsator-office",
+                    () => { }, () => { service.Login("alice", "alice-pass"); service.GetSettings(); },
+                    () => { }, () => { }, () => { }, () => { });
+                service = OfficeServiceImpl.GetInstance();
+                Assert.Equal("Galsator", service.GetSettings()?.SystemName);
+            }
+        }
+
+        [Fact]
+        public void MouseOutsideTheDocumentListIsNoHit()
+        {
+            var list = new Galsator.Common.UI.AbstractDocumentList();
+            Assert.NotEqual(IntPtr.Zero, list.Handle);
+            typeof(Control).GetMethod("OnMouseMove", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(list, new object[] { new MouseEventArgs(MouseButtons.None, 0, 5, -4, 0) });
+        }
     }
 }

@@ -82,6 +82,12 @@ namespace Galsator.Common.UI
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
+            // Mono's HitTest throws for a point outside the client area; .NET answers no item.
+            if (!ClientRectangle.Contains(e.Location))
+            {
+                return;
+            }
+
             ListViewHitTestInfo info = HitTest(e.Location);
             if (info.Item != previousHoveredItem)
             {

@@ -157,7 +157,8 @@ namespace Galsator.Common.Rest.Service
                 catch (Exception e)
                 {
                     Global.HandleError(e);
-                    return null;
+                    // A login from the 401 handler may have fetched them meanwhile.
+                    return settings;
                 }
                 var userSettings = UserSettings.getInstance();
                 if (settings != null && userSettings.SystemName != settings.SystemName)
