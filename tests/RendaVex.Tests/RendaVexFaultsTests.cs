@@ -251,5 +251,46 @@ namespace RendaVex.Tests
                 Quit(host);
             }
         }
+
+        /// <summary>
+        /// Word gives back the backslash path the add-in opened, so Save finds the session folder in it.
+        /// </summary>
+        [Fact]
+        public void SaveUploadsAnEditedSessionDocumentWhenVersioningIsOff()
+        {
+            using (var session = new DmsSession(seed => seed["Settings"]["VersionsEnabled"] = false))
+            {
+                var host = StartWord(session);
+                var service = OfficeServiceImpl.GetInstance();
+                host.Open((string)Version("retrieveDocument", service, "DOCU_1"));
+                var word = (Word.Application)host.Application;
+                word.Selection.InsertAfter("Signed.");
+                var form = word.ActiveDocument.ActiveWindow.Form;
+                var save = All<ToolStrip>(form).SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Text == "Save to Galsator");
+                Answer<frmSaveToTC>(save.PerformClick, dialog => dialog.Close());
+
+                Assert.Contains("Signed.", System.Text.Encoding.UTF8.GetString(service.GetFile("DOCU_1", true).Content.Content));
+                Quit(host);
+            }
+        }
+
+        /// <summary>
+        /// The pane's form sits inside the pane's border, so the width it saves is the pane's own.
+        /// </summary>
+        [Fact]
+        public void PaneWidthSavedIsThePanesWidth()
+        {
+            using (var session = new DmsSession())
+            {
+                var host = StartWord(session);
+                host.Open(NewDocument("wide.docx"));
+                var pane = (ObroVik.MSO.ADXTaskPane)typeof(AddinModule).GetField("moduleProjects", Any).GetValue(AddinModule.CurrentInstance);
+                pane.Width = 380;
+                pane.Width = 400;
+
+                Assert.Equal(400, frmProjects.paneWidth);
+                Quit(host);
+            }
+        }
     }
 }

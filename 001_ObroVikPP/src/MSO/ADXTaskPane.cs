@@ -133,7 +133,8 @@ namespace ObroVik.MSO
       {
         this.window = window;
         this.control = control;
-        this.frame = new Panel { Dock = DockStyle.Right, Width = width };
+        // As in Office, the pane's width takes in its border: the control sits 3 pixels in from each side.
+        this.frame = new Panel { Dock = DockStyle.Right, Width = width, Padding = new Padding(3, 0, 3, 0) };
         this.titleLabel = new Label { Dock = DockStyle.Top, Text = title, Height = 22, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
         this.splitter = new Splitter { Dock = DockStyle.Right };
         control.Dock = DockStyle.Fill;

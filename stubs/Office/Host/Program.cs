@@ -40,6 +40,9 @@ namespace OfficeHost
         var file = Path.Combine(hostDirectory, new AssemblyName(e.Name).Name + ".dll");
         return File.Exists(file) ? Assembly.LoadFrom(file) : null;
       };
+      // As Office does, an error in an add-in's handler is shown and the program carries on.
+      Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+      Application.ThreadException += (s, e) => MessageBox.Show(e.Exception.ToString(), "OfficeHost");
       var host = new Host(args[0], Assembly.LoadFrom(addinPath));
       for (var i = 2; i < args.Length; i++)
       {

@@ -128,7 +128,9 @@ namespace Microsoft.Office.Interop.Excel
     /// </summary>
     public Workbook Open(string Filename, bool ReadOnly = false)
     {
-      var fullName = Path.GetFullPath(Filename);
+      // A rooted path is kept as the caller joined it (backslashes, as on Windows); Mono's
+      // GetFullPath would turn them into slashes.
+      var fullName = Path.IsPathRooted(Filename) ? Filename : Path.GetFullPath(Filename);
       var open = this.items.FirstOrDefault(w => w.FullName == fullName);
       if (open != null)
       {

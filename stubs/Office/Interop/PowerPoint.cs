@@ -129,7 +129,9 @@ namespace Microsoft.Office.Interop.PowerPoint
     public Presentation Open(string FileName, MsoTriState ReadOnly = MsoTriState.msoFalse,
         MsoTriState Untitled = MsoTriState.msoFalse, MsoTriState WithWindow = MsoTriState.msoTrue)
     {
-      string fullName = Path.GetFullPath(FileName);
+      // A rooted path is kept as the caller joined it (backslashes, as on Windows); Mono's
+      // GetFullPath would turn them into slashes.
+      string fullName = Path.IsPathRooted(FileName) ? FileName : Path.GetFullPath(FileName);
       Presentation presentation = new Presentation(this.application, fullName, File.ReadAllBytes(fullName),
           ReadOnly == MsoTriState.msoTrue, Untitled == MsoTriState.msoTrue);
       this.items.Add(presentation);

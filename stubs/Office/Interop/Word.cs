@@ -145,7 +145,9 @@ namespace Microsoft.Office.Interop.Word
     /// </summary>
     public Document Open(string FileName, bool ReadOnly = false)
     {
-      var fullName = Path.GetFullPath(FileName);
+      // A rooted path is kept as the caller joined it (backslashes, as on Windows); Mono's
+      // GetFullPath would turn them into slashes.
+      var fullName = Path.IsPathRooted(FileName) ? FileName : Path.GetFullPath(FileName);
       var open = this.items.FirstOrDefault(d => d.FullName == fullName);
       if (open != null)
       {
@@ -423,18 +425,21 @@ namespace Microsoft.Office.Interop.Word
 
   /// <summary>
   /// A document's window: a plain Form showing its text. Content controls show between the marks
-  /// U+27E6 and U+27E7, pictures as U+FFFC. Clicking or moving the caret sets the selection.
+  /// U+27E6 and U+27E7, pictures as U+FFFC. Clicking or moving the caret sets the selection; text
+  /// typed into a writable document becomes its text.
   /// </summary>
   public class Window
   {
     private readonly Document document;
     private readonly TextBox view;
+    private bool typing;
 
     internal Window(Document document)
     {
       this.document = document;
       this.Form = new Form { Text = document.Name + (document.ReadOnly ? " (Read-Only)" : "") + " - Word", Width = 900, Height = 650 };
-      this.view = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Vertical, HideSelection = false };
+      this.view = new TextBox { Multiline = true, ReadOnly = document.ReadOnly, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Vertical, HideSelection = false };
+      this.view.TextChanged += (s, e) => this.TakeText();
       this.view.MouseUp += (s, e) => this.TakeSelection();
       this.view.KeyUp += (s, e) => this.TakeSelection();
       this.Form.Controls.Add(this.view);
@@ -460,7 +465,10 @@ namespace Microsoft.Office.Interop.Word
 
     internal void Refresh()
     {
-      this.view.Text = this.document.text;
+      if (!this.typing)
+      {
+        this.view.Text = this.document.text;
+      }
     }
 
     internal void Close()
@@ -470,6 +478,34 @@ namespace Microsoft.Office.Interop.Word
         this.Form.Close();
         this.Form.Dispose();
       }
+    }
+
+    /// <summary>
+    /// Replaces the span of the document's text that typing changed, so content controls and
+    /// pictures around it keep their places.
+    /// </summary>
+    private void TakeText()
+    {
+      var old = this.document.text;
+      var now = this.view.Text;
+      if (this.typing || now == old)
+      {
+        return;
+      }
+      var a = 0;
+      while (a < old.Length && a < now.Length && old[a] == now[a])
+      {
+        a++;
+      }
+      var b = 0;
+      while (b < old.Length - a && b < now.Length - a && old[old.Length - 1 - b] == now[now.Length - 1 - b])
+      {
+        b++;
+      }
+      this.typing = true;
+      this.document.Delete(a, old.Length - b);
+      this.document.Insert(a, now.Substring(a, now.Length - a - b));
+      this.typing = false;
     }
 
     private void TakeSelection()
