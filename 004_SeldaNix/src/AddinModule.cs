@@ -353,29 +353,7 @@ namespace SeldaNix
                 SelectValuationDate();
                 return;
             }
-            interopUtils.ReplaceWithNewData(this, ReadSessionVariables());
-        }
-
-        /// <summary>
-        ///     The session variables stored in the active document.
-        /// </summary>
-        internal AllSessionVariables ReadSessionVariables()
-        {
-            var interopUtils = new InteropUtils();
-            Func<DrataRenEnums.WdDocumentProperties, string> read = p => interopUtils.GetBrimerexProperty(this, p);
-            return new AllSessionVariables
-            {
-                GUID = read(DrataRenEnums.WdDocumentProperties.GUID),
-                CustomerId = read(DrataRenEnums.WdDocumentProperties.CustomerID),
-                CustomersId = Utils.SafeInt(read(DrataRenEnums.WdDocumentProperties.CustomersID)),
-                ProfitEntitiesId = Utils.SafeInt(read(DrataRenEnums.WdDocumentProperties.ProfitEntitiesID)),
-                ReportId = Utils.SafeInt(read(DrataRenEnums.WdDocumentProperties.ReportID)),
-                DataSetId = Utils.SafeInt(read(DrataRenEnums.WdDocumentProperties.DataSetID)),
-                DataSharing = read(DrataRenEnums.WdDocumentProperties.DataSharing),
-                DataSessionType = read(DrataRenEnums.WdDocumentProperties.DataSessionType),
-                ValuationType = read(DrataRenEnums.WdDocumentProperties.ValuationType),
-                CacheDictionary = CacheDictionary
-            };
+            interopUtils.ReplaceWithNewData(this, ValuationAddInSideBar.Instance.SessionVariables);
         }
     }
 }

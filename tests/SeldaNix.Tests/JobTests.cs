@@ -169,7 +169,7 @@ namespace SeldaNix.Tests
             object range = _word.Word.Selection.Range;
             document.ContentControls.Add(Word.WdContentControlType.wdContentControlText, ref range).Title = "[Revenue]~";
 
-            new InteropUtils().ReplaceWithNewData(_word.Module, _word.Module.ReadSessionVariables());
+            new InteropUtils().ReplaceWithNewData(_word.Module, ValuationAddInSideBar.Instance.SessionVariables);
 
             var shown = WordFixture.OpenForms<DrataRenExceptionForm>().Single().Controls["txtException"].Text;
             Assert.Contains("Session is not valid.", shown);

@@ -2,6 +2,7 @@ using SeldaNix.Helpers;
 using SeldaNix.Helpers.api;
 using SeldaNix.Helpers.Enumerations;
 using SeldaNix.Interops;
+using SeldaNix.Panes;
 
 namespace SeldaNix.Forms
 {
@@ -30,7 +31,7 @@ namespace SeldaNix.Forms
             interopUtils.SetBrimerexProperty(module, DrataRenEnums.WdDocumentProperties.ValuationType, variables.ValuationType);
             interopUtils.SetBrimerexProperty(module, DrataRenEnums.WdDocumentProperties.DataSessionType, variables.DataSessionType);
 
-            interopUtils.ReplaceWithNewData(module, module.ReadSessionVariables());
+            interopUtils.ReplaceWithNewData(module, ValuationAddInSideBar.Instance.SessionVariables);
         }
     }
 }

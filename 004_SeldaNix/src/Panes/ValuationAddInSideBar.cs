@@ -40,6 +40,18 @@ namespace SeldaNix.Panes
             get { return _instance ?? (_instance = new ValuationAddInSideBar()); }
         }
 
+        /// <summary>
+        /// The active document's stored properties as session variables.
+        /// </summary>
+        internal AllSessionVariables SessionVariables
+        {
+            get
+            {
+                InitializeSessionVariables();
+                return _allSessionVariables;
+            }
+        }
+
         private IWebBrowser WebBrowser
         {
             // Built once on first access; Use64 picks between the Forms and Gecko browser
