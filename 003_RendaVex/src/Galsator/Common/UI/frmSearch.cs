@@ -78,7 +78,7 @@ namespace Galsator.Common.UI
             }
 
             FileObject document = (FileObject)resultsListView.SelectedItems[0].Tag;
-            bool ownCheckOut = document.CheckedOutById != null && document.CheckedOutById == officeService.GetCurrentUser()?.Id;
+            bool ownCheckOut = RendaVex.Version.getVersionStatus(officeService, document.Id, true) == Status.CheckedOut;
             string localPath = RendaVex.Version.retrieveDocument(officeService, document.Id);
             if (!string.IsNullOrWhiteSpace(localPath))
             {
