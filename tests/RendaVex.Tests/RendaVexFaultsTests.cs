@@ -253,6 +253,39 @@ namespace RendaVex.Tests
         }
 
         /// <summary>
+        /// Files dropped from outside on a folder node are uploaded to it; documents dragged from
+        /// the list are moved there.
+        /// </summary>
+        [Fact]
+        public void DropOnAFolderUploadsFilesAndMovesDocuments()
+        {
+            using (var session = new DmsSession())
+            {
+                var host = StartWord(session);
+                host.Open(NewDocument("drop.docx"));
+                var tree = AddinModule.CurrentInstance.frmProjects.tvProject;
+                var service = OfficeServiceImpl.GetInstance();
+                var drafts = service.GetFolder("FOLD_M1_P_D");
+                var node = tree.Nodes.Add("Drafts");
+                node.Tag = drafts;
+                Action<IDataObject> drop = data =>
+                {
+                    var at = tree.PointToScreen(new System.Drawing.Point(node.Bounds.X + 2, node.Bounds.Y + 2));
+                    Call(typeof(ProjectTree), tree, "OnDragDrop", new DragEventArgs(data, 0, at.X, at.Y, DragDropEffects.All, DragDropEffects.Copy));
+                };
+
+                drop(new DataObject(DataFormats.FileDrop, new[] { NewDocument("Witness Statement.docx") }));
+                var dragged = new DataObject();
+                dragged.SetData(new List<FileObject> { service.GetFile("DOCU_1", false) });
+                drop(dragged);
+
+                Assert.Contains("Witness Statement.docx", service.GetFiles(drafts).Select(f => f.Name));
+                Assert.Equal("FOLD_M1_P_D", service.GetFile("DOCU_1", false).FolderId);
+                Quit(host);
+            }
+        }
+
+        /// <summary>
         /// Word gives back the backslash path the add-in opened, so Save finds the session folder in it.
         /// </summary>
         [Fact]

@@ -303,5 +303,31 @@ namespace RendaVex.Tests
             Assert.Equal("b.docx,a.docx,c.docx", order());
             Assert.Equal((int)SortOrder.Descending, settings.SortDocDirection);
         }
+
+        /// <summary>
+        /// A header drag under Mono raises ColumnReordered itself, with the column's collection
+        /// index as the old position; the stored order must still follow the drag.
+        /// </summary>
+        [Fact]
+        public void DraggedColumnOrderIsStoredAndRestored()
+        {
+            var settings = UserSettings.getInstance();
+            var list = new DocumentList(null);
+            int i = 0;
+            foreach (var header in settings.ColumnHeaders.Values)
+            {
+                header.DisplayIndex = i++;
+                list.Columns.Add(new ColumnHeaderExt(header.Text, 100));
+            }
+            var drag = typeof(ListView).GetMethod("ReorderColumn", BindingFlags.Instance | BindingFlags.NonPublic);
+            drag.Invoke(list, new object[] { list.Columns[1], 0, true });
+            Assert.Equal(0, settings.ColumnHeaders["Author"].DisplayIndex);
+            drag.Invoke(list, new object[] { list.Columns[1], 2, true });
+            Assert.Equal(new[] { 0, 1, 2 }, new[] { "File Name", "Category", "Author" }.Select(t => settings.ColumnHeaders[t].DisplayIndex));
+
+            settings.save(true);
+            typeof(UserSettings).GetField("local", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Assert.Equal(new[] { "File Name", "Category", "Author" }, UserSettings.getInstance().ColumnHeaders.Keys.Take(3));
+        }
     }
 }

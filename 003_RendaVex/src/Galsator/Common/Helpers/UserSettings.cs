@@ -97,14 +97,17 @@ namespace Galsator.Common.Helpers
 
         private void buildColumnHeaders()
         {
-            ColumnHeaders = new Dictionary<string, ColumnHeaderExt>();
+            var headers = new List<ColumnHeaderExt>();
             for (int i = 0; i < columnTexts.Length; i++)
             {
                 var state = Columns.FirstOrDefault(c => c.Text == columnTexts[i]);
                 var header = new ColumnHeaderExt(columnTexts[i], state != null ? state.Width : 100);
                 header.DisplayIndex = state != null ? state.DisplayIndex : i;
-                ColumnHeaders[columnTexts[i]] = header;
+                headers.Add(header);
             }
+            // Kept in display order: Mono's list view shows added columns in the order they come
+            // and ignores a DisplayIndex set before.
+            ColumnHeaders = headers.OrderBy(h => h.DisplayIndex).ToDictionary(h => h.Text);
         }
 
         /// <summary>

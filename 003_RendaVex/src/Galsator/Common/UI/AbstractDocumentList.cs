@@ -19,6 +19,36 @@ namespace Galsator.Common.UI
         protected string ext;
 
         private static Color hoveredColor = Color.LightBlue;
+        private bool reorderingColumn;
+
+        /// <summary>
+        /// Mono raises ColumnReordered from a header drag without calling OnColumnReordered, and
+        /// gives the column's collection index as the old display index; the handler passes the
+        /// reorder on to OnColumnReordered with the column's display index.
+        /// </summary>
+        public AbstractDocumentList()
+        {
+            ColumnReordered += (sender, e) =>
+            {
+                if (!reorderingColumn)
+                {
+                    OnColumnReordered(new ColumnReorderedEventArgs(e.Header.DisplayIndex, e.NewDisplayIndex, e.Header));
+                }
+            };
+        }
+
+        protected override void OnColumnReordered(ColumnReorderedEventArgs e)
+        {
+            reorderingColumn = true;
+            try
+            {
+                base.OnColumnReordered(e);
+            }
+            finally
+            {
+                reorderingColumn = false;
+            }
+        }
 
         /// <summary>
         /// The number of new files the drag brings; the drop is offered only when there are any.
