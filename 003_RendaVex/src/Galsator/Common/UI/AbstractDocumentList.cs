@@ -20,6 +20,7 @@ namespace Galsator.Common.UI
 
         private static Color hoveredColor = Color.LightBlue;
         private bool reorderingColumn;
+        private ListViewItem editItem;
 
         /// <summary>
         /// Mono raises ColumnReordered from a header drag without calling OnColumnReordered, and
@@ -107,6 +108,37 @@ namespace Galsator.Common.UI
             userSettings.SortDocColumn = e.Column;
             userSettings.SortDocDirection = (int)(ascending ? SortOrder.Ascending : SortOrder.Descending);
             sort(e.Column, ascending);
+        }
+
+        /// <summary>
+        /// Mono begins the label edit of a selected item inside the mouse-down, for any button, and
+        /// its end of a cancelled edit runs Application.DoEvents, which can handle the mouse-up
+        /// before Mono's mouse-down has finished; that mouse-down then throws
+        /// NullReferenceException. LabelEdit is off until the mouse-down is done, and the edit
+        /// begins on the left click that follows, as in .NET.
+        /// </summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            ListViewItem item = GetItemAt(e.X, e.Y);
+            editItem = LabelEdit && e.Button == MouseButtons.Left && e.Clicks == 1 && item != null && item.Selected ? item : null;
+            base.OnMouseDown(e);
+            if (LabelEdit)
+            {
+                LabelEdit = false;
+                BeginInvoke((MethodInvoker)(() => LabelEdit = true));
+            }
+        }
+
+        protected override void OnMouseClick(MouseEventArgs e)
+        {
+            base.OnMouseClick(e);
+            if (editItem != null && editItem == GetItemAt(e.X, e.Y))
+            {
+                LabelEdit = true;
+                editItem.BeginEdit();
+            }
+
+            editItem = null;
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
