@@ -286,6 +286,31 @@ namespace RendaVex.Tests
         }
 
         /// <summary>
+        /// Opening a local file named as one of the user's check-outs offers to link it to that
+        /// document; the opened file, not the one before it, is the one offered.
+        /// </summary>
+        [Fact]
+        public void OpeningAFileNamedAsACheckOutOffersToAssociateIt()
+        {
+            using (var session = new DmsSession())
+            {
+                var host = StartWord(session);
+                var service = OfficeServiceImpl.GetInstance();
+                service.CheckOut(service.GetFile("DOCU_5", false));
+                string offer = null;
+                Answer<Form>(() => host.Open(NewDocument("Statement of Claim.docx")), box =>
+                {
+                    offer = box.Text;
+                    All<Button>(box).Single(b => b.Text == "Yes").PerformClick();
+                });
+
+                Assert.Equal("Filename match", offer);
+                Assert.Equal("DOCU_5", Call(typeof(AddinModule).Assembly.GetType("RendaVex.Integration"), null, "getUniqueKeyForCurrentDocument"));
+                Quit(host);
+            }
+        }
+
+        /// <summary>
         /// Word gives back the backslash path the add-in opened, so Save finds the session folder in it.
         /// </summary>
         [Fact]

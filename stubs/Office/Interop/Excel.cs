@@ -79,8 +79,9 @@ namespace Microsoft.Office.Interop.Excel
     internal void Opened(Workbook workbook)
     {
       workbook.Window.Form.Enabled = this.interactive;
+      this.active = workbook;
       this.WorkbookOpen?.Invoke(workbook);
-      this.Activate(workbook);
+      this.WindowActivate?.Invoke(workbook, workbook.Window);
     }
 
     internal void Activate(Workbook workbook)

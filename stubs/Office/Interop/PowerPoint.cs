@@ -85,9 +85,12 @@ namespace Microsoft.Office.Interop.PowerPoint
       }
     }
 
-    internal void OnPresentationOpen(Presentation presentation)
+    /// <summary>The presentation's new window, if any, is the active one when the open event is raised.</summary>
+    internal void OnPresentationOpen(Presentation presentation, DocumentWindow window)
     {
+      if (window != null) this.activeWindow = window;
       if (this.PresentationOpen != null) this.PresentationOpen(presentation);
+      if (window != null && this.WindowActivate != null) this.WindowActivate(presentation, window);
     }
 
     internal void OnWindowActivate(DocumentWindow window)
@@ -135,14 +138,14 @@ namespace Microsoft.Office.Interop.PowerPoint
       Presentation presentation = new Presentation(this.application, fullName, File.ReadAllBytes(fullName),
           ReadOnly == MsoTriState.msoTrue, Untitled == MsoTriState.msoTrue);
       this.items.Add(presentation);
-      this.application.OnPresentationOpen(presentation);
+      DocumentWindow window = null;
       if (WithWindow == MsoTriState.msoTrue)
       {
-        DocumentWindow window = new DocumentWindow(this.application, presentation);
+        window = new DocumentWindow(this.application, presentation);
         presentation.Windows.Add(window);
         this.application.Windows.Add(window);
-        window.Activate();
       }
+      this.application.OnPresentationOpen(presentation, window);
       return presentation;
     }
 

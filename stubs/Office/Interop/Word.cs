@@ -96,8 +96,9 @@ namespace Microsoft.Office.Interop.Word
 
     internal void Opened(Document document)
     {
+      this.active = document;
       this.DocumentOpen?.Invoke(document);
-      this.Activate(document);
+      this.WindowActivate?.Invoke(document, document.ActiveWindow);
     }
 
     internal void Activate(Document document)
