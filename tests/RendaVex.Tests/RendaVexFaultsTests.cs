@@ -286,6 +286,39 @@ namespace RendaVex.Tests
         }
 
         /// <summary>
+        /// A file the server refuses is reported with its reason; the files after it are still
+        /// uploaded and the progress window closes.
+        /// </summary>
+        [Fact]
+        public void DropReportsARefusedFileAndUploadsTheRest()
+        {
+            using (var session = new DmsSession())
+            {
+                var host = StartWord(session);
+                host.Open(NewDocument("refused.docx"));
+                var tree = AddinModule.CurrentInstance.frmProjects.tvProject;
+                var pleadings = OfficeServiceImpl.GetInstance().GetFolder("FOLD_M1_P");
+                var node = tree.Nodes.Add("Pleadings");
+                node.Tag = pleadings;
+                var at = tree.PointToScreen(new System.Drawing.Point(node.Bounds.X + 2, node.Bounds.Y + 2));
+                var files = new DataObject(DataFormats.FileDrop, new[] { NewDocument("Statement of Claim.docx"), NewDocument("Defence.docx") });
+                string shown = null;
+                Answer<Form>(() => Call(typeof(ProjectTree), tree, "OnDragDrop", new DragEventArgs(files, 0, at.X, at.Y, DragDropEffects.All, DragDropEffects.Copy)),
+                    box =>
+                    {
+                        // Mono's message box keeps its text in this field.
+                        shown = box.Text + ": " + box.GetType().GetField("msgbox_text", Any).GetValue(box);
+                        box.Close();
+                    });
+
+                Assert.StartsWith("Error: A file named Statement of Claim.docx already exists", shown);
+                Assert.Contains("Defence.docx", OfficeServiceImpl.GetInstance().GetFiles(pleadings).Select(f => f.Name));
+                Assert.Empty(Application.OpenForms.OfType<frmTransferProgress>());
+                Quit(host);
+            }
+        }
+
+        /// <summary>
         /// Opening a local file named as one of the user's check-outs offers to link it to that
         /// document; the opened file, not the one before it, is the one offered.
         /// </summary>

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using Galsator.Common.Helpers;
 using Galsator.Common.Rest.Model;
 using Galsator.Common.Rest.Service;
 
@@ -14,12 +16,20 @@ namespace Galsator.Common.Utility
         }
 
         /// <summary>
-        /// Uploads the local file into the folder. Only the file-name part of name is used.
+        /// Uploads the local file into the folder. Only the file-name part of name is used. A
+        /// refusal is shown with the server's reason.
         /// </summary>
         public void addToFolder(string localPath, FolderObject folder, string name)
         {
             var fileName = name.Substring(name.LastIndexOfAny(new[] { '\\', '/' }) + 1);
-            officeService.UploadFile(folder, fileName, File.ReadAllBytes(localPath));
+            try
+            {
+                officeService.UploadFile(folder, fileName, File.ReadAllBytes(localPath));
+            }
+            catch (Exception e)
+            {
+                Global.ShowError(e.Message, e);
+            }
         }
 
         /// <summary>
