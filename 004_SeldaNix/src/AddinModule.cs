@@ -337,6 +337,7 @@ namespace SeldaNix
             var interopUtils = new InteropUtils();
             if (!interopUtils.IsEntitySet(this)) SelectCompany();
             if (!interopUtils.IsEntitySet(this)) return;
+            Session.SetSessionVariables(this);
             new ValuationSelectionForm(ValuationSelectionForm.DateSelectionPage).ShowDialog();
         }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ObroVik.MSO;
+using SeldaNix.Classes;
 using SeldaNix.Forms;
 using SeldaNix.Helpers;
 using SeldaNix.Helpers.Browser;
@@ -131,6 +132,38 @@ namespace SeldaNix.Tests
             new LoadValuationDate().LoadSelectedDate("502|9101");
             Assert.Equal(new[] {"502", "9101", "Investment", "Final"},
                          new[] {P.ReportID, P.DataSetID, P.ValuationType, P.DataSessionType}.Select(_word.Property));
+        }
+
+        /// <summary>
+        /// When the date page opens, the service session holds the document's company, whose dates
+        /// the page lists, although the side panel was not opened after the login.
+        /// </summary>
+        [Fact]
+        public void SelectValuationDateListsTheDatesOfTheDocumentsCompany()
+        {
+            _word.Login("analyst", "valuation1");
+            _word.NewDocument((P.GUID, Session.Instance.GUID), (P.ProfitEntitiesID, "101"), (P.EntityID, "1001"), (P.ReportID, "501"));
+            string company = null;
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                var form = WordFixture.OpenForms<ValuationSelectionForm>().FirstOrDefault(f => f.Visible);
+                if (form == null) return;
+                Application.Idle -= idle;
+                company = Session.GetDataSetAndValuationType().ProfitEntitiesID;
+                form.Close();
+            };
+            Application.Idle += idle;
+            try
+            {
+                Button("Select Valuation Date").Click();
+            }
+            finally
+            {
+                Application.Idle -= idle;
+            }
+
+            Assert.Equal("101", company);
         }
 
         [Fact]
