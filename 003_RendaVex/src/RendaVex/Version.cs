@@ -116,7 +116,7 @@ namespace RendaVex
         {
             // A FileObject without content is fetched again with content. A null result leads to
             // the deleted-file message.
-            if (file.Content == null)
+            if (file != null && file.Content == null)
                 file = officeService.GetFile(file.Id, true);
 
             Settings settings = null;
@@ -141,7 +141,7 @@ namespace RendaVex
                     int extLength = ext.Length;
 
                     //Add the name of the file
-                    if (string.IsNullOrWhiteSpace(fileName.Replace(ext, "")))
+                    if (string.IsNullOrWhiteSpace(Path.GetFileNameWithoutExtension(fileName)))
                     {
                         filePath += "UntitledDocument" + ext;
                     }
