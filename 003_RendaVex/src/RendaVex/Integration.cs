@@ -109,10 +109,10 @@ namespace RendaVex
             {
                 try
                 {                    
-                    // Replace collapses every "//" in the URL, not only the first.
+                    // Every "//" but the scheme's is collapsed.
                     if (url.Contains(@"//"))
                     {
-                        url = url.Replace(@"//", @"/");
+                        url = System.Text.RegularExpressions.Regex.Replace(url, @"(?<!:)//", @"/");
                     }
                     Process.Start(url);
                 }
@@ -252,10 +252,9 @@ namespace RendaVex
                             throw new InvalidOperationException();
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-                    // Every failure, whatever its cause, is reported with this same message.
-                    Galsator.Common.Helpers.Global.ShowError("A file with this name is already open.");
+                    Galsator.Common.Helpers.Global.ShowError(e.Message);
                 }
             }
         }
@@ -296,6 +295,8 @@ namespace RendaVex
         {
             // An empty string here means no active document or an unknown host.
             string path = getCurrentDocumentFullName();
+            if (path.Length == 0)
+                return string.Empty;
             string currentDocumentKey = null;
             // The folder-derived key is stored only when no mapping exists, so one set by
             // addPathToKeyMapping wins. Entries are never removed and keys are compared
