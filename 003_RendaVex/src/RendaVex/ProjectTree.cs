@@ -447,7 +447,8 @@ namespace RendaVex
                 var x = 0;
 
                 // A folder on the left gives -1 and a folder on the right adds 1. Folders
-                // therefore sort before other nodes, and two folders compare equal.
+                // therefore sort before other nodes, and two folders compare equal. A page's
+                // "previous" node sorts first and its "next" node last.
                 if (t1.Tag is FolderObject)
                     x = -1;
 
@@ -456,12 +457,12 @@ namespace RendaVex
 
                 if (t1.Text.ToLower() == "next" || t2.Text.ToLower() == "next")
                 {
-                    x = -1;
+                    x = (t1.Text.ToLower() == "next" ? 1 : 0) - (t2.Text.ToLower() == "next" ? 1 : 0);
 
                 }
                 else if (t1.Text.ToLower() == "previous" || t2.Text.ToLower() == "previous")
                 {
-                    x += 1;
+                    x = (t2.Text.ToLower() == "previous" ? 1 : 0) - (t1.Text.ToLower() == "previous" ? 1 : 0);
                 }
 
                 return x;
