@@ -45,15 +45,13 @@ namespace Galsator.Common.Helpers
             // Replaces the set, so a reload keeps no keys from an earlier load.
             deleted = new Dictionary<string, string>();
 
-            StreamReader sr = new StreamReader(dataStoreLocation);
+            StreamReader sr = new StreamReader(deletedStoreLocation);
             try
             {
                 string s = sr.ReadLine();
                 while (s != null)
                 {
-                    // Add throws on a repeated line. The error is handled and reading stops there,
-                    // keeping the keys added before it.
-                    deleted.Add(s, s);
+                    deleted[s] = s;
                     s = sr.ReadLine();
                 }
             }
