@@ -277,7 +277,7 @@ namespace RendaVex
             //
             auth.Caption = "Login";
             auth.Id = "adxRibbonButton_4a6609146f39438ca1a08678394ab288";
-            auth.Image = 8;
+            auth.Image = 7;
             auth.ImageList = iconImageList;
             auth.ImageTransparentColor = Color.Transparent;
             auth.Ribbons = ADXRibbons.msrWordDocument | ADXRibbons.msrExcelWorkbook | ADXRibbons.msrPowerPointPresentation;
@@ -775,6 +775,7 @@ namespace RendaVex
                         switch (versionStatus)
                         {
                             case Status.Unversioned:
+                            case Status.Unknown:
                                 checkOutRibbonButton.Enabled = false;
                                 checkInRibbonButton.Enabled = false;
                                 undoCheckOutRibbonButton.Enabled = false;

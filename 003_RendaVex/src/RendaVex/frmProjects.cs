@@ -1508,7 +1508,9 @@ namespace RendaVex
                     }
                     else
                     {
+                        fileNameDotIndex = fileName.Length;
                         fileName = fileName + "(" + dupeValid + ")";
+                        previousFile = true;
                     }
                 }
                 else
