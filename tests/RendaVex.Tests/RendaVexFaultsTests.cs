@@ -383,5 +383,68 @@ namespace RendaVex.Tests
                 Quit(host);
             }
         }
+
+        /// <summary>
+        /// A document is saved under its extensionless name; one the server no longer holds gives
+        /// the deleted-file message.
+        /// </summary>
+        [Fact]
+        public void RetrieveSavesExtensionlessNamesAndReportsDeletedFiles()
+        {
+            using (var session = new DmsSession())
+            {
+                var host = StartWord(session);
+                var service = OfficeServiceImpl.GetInstance();
+                service.RenameFile("DOCU_2", "Notes");
+                var path = (string)Version("retrieveDocument", service, "DOCU_2");
+                Assert.True(File.Exists(path) && path.EndsWith("Notes"));
+
+                string shown = null;
+                Answer<Form>(() => path = (string)Version("retrieveDocument", service, "DOCU_404"), box =>
+                {
+                    shown = (string)box.GetType().GetField("msgbox_text", Any).GetValue(box);
+                    box.Close();
+                });
+                Assert.Equal("", path);
+                Assert.StartsWith("This file may have been deleted", shown);
+                Quit(host);
+            }
+        }
+
+        [Fact]
+        public void NoActiveDocumentHasAnEmptyKey()
+        {
+            using (var session = new DmsSession())
+            {
+                var host = StartWord(session);
+                Assert.Equal("", Call(typeof(AddinModule).Assembly.GetType("RendaVex.Integration"), null, "getUniqueKeyForCurrentDocument"));
+                Quit(host);
+            }
+        }
+
+        [Fact]
+        public void PagingNodesSortPreviousFirstAndNextLastFromEitherSide()
+        {
+            var sorter = new ProjectTree.NodeSorter();
+            var matter = new TreeNode("Smith v Jones") { Tag = new Matter() };
+            var next = new TreeNode("next");
+            var previous = new TreeNode("previous");
+
+            Assert.True(sorter.Compare(next, matter) > 0 && sorter.Compare(matter, next) < 0);
+            Assert.True(sorter.Compare(previous, matter) < 0 && sorter.Compare(matter, previous) > 0);
+        }
+
+        [Fact]
+        public void DeletedStoreIsReadFromItsOwnFile()
+        {
+            var store = TCDataStore.getInstance();
+            var deleted = NewDocument("deleted.txt");
+            File.WriteAllText(deleted, "DOCU_7\n");
+            typeof(TCDataStore).GetField("deletedStoreLocation", Any).SetValue(store, deleted);
+            typeof(TCDataStore).GetField("dataStoreLocation", Any).SetValue(store, NewDocument("index.txt"));
+            store.loadDeletedStore();
+
+            Assert.True(store.isDeleted("DOCU_7"));
+        }
     }
 }
