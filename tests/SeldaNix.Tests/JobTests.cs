@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ObroVik.MSO;
+using SeldaNix.Browsers;
 using SeldaNix.Classes;
 using SeldaNix.Forms;
 using SeldaNix.Helpers;
@@ -117,6 +119,14 @@ namespace SeldaNix.Tests
             Assert.Equal(Word.WdContentControlType.wdContentControlRichText, controls[1].Type);
             Assert.EndsWith("/charts/9001/ChartRevenue.png", controls[1].Title);
             Assert.Equal("\uFFFC", controls[1].Range.Text);
+        }
+
+        [Fact]
+        public void PressingTwoMouseButtonsOnThePageIsIgnored()
+        {
+            var args = (HtmlElementEventArgs) Activator.CreateInstance(typeof(HtmlElementEventArgs), true);
+            typeof(HtmlElementEventArgs).GetField("mouse_buttons_pressed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(args, MouseButtons.Left | MouseButtons.Right);
+            typeof(FormsWebBrowser).GetMethod("Body_MouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new FormsWebBrowser(new Panel()), new object[] {null, args});
         }
 
         [Fact]

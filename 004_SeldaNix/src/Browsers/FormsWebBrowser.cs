@@ -155,9 +155,7 @@ namespace SeldaNix.Browsers
                     case MouseButtons.XButton2:
                     break;
                     default:
-                    // Only a combination of buttons, such as left and right pressed together,
-                    // reaches this throw.
-                    throw new ArgumentOutOfRangeException();
+                    break;
             }
         }
     }
