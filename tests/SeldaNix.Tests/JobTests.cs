@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Windows.Forms;
 using ObroVik.MSO;
@@ -8,6 +9,7 @@ using SeldaNix.Browsers;
 using SeldaNix.Classes;
 using SeldaNix.Forms;
 using SeldaNix.Helpers;
+using SeldaNix.Helpers.api;
 using SeldaNix.Helpers.Browser;
 using SeldaNix.Interops;
 using SeldaNix.Panes;
@@ -60,6 +62,18 @@ namespace SeldaNix.Tests
             Assert.True(Utils.SafeLong(Session.Instance.Properties["ExpirationTicks"]) > DateTime.Now.AddMinutes(25).Ticks);
             Assert.False(_word.Module.LoginButton.Enabled);
             Assert.True(_word.Module.LogoutButton.Enabled);
+        }
+
+        [Fact]
+        public void ASecondSessionGuidReplacesTheFirst()
+        {
+            _word.Login("analyst", "valuation1");
+            using (var client = new BrimerexClient())
+            {
+                client.SetGuid(Guid.NewGuid().ToString());
+                client.SetGuid(Session.Instance.GUID);
+                Assert.Equal(HttpStatusCode.OK, client.Get("session").StatusCode);
+            }
         }
 
         [Fact]

@@ -98,7 +98,7 @@ namespace SeldaNix.Helpers.api
 
     public void SetGuid(string guid)
     {
-      // Add appends, so a second call leaves two x-guid values on every request.
+      _client.DefaultRequestHeaders.Remove("x-guid");
       _client.DefaultRequestHeaders.Add("x-guid", guid);
     }
 
