@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Office.Core;
@@ -57,6 +58,25 @@ namespace SeldaNix.Tests
                 WordFixture.SetSettings(("ProxyInfoUri", ""), ("ProxyInfoUsername", null), ("RetryCount", "3"), ("LogLevel", "Warn"));
                 Cfg.ConfigurationManager.LoadConfig();
             }
+        }
+
+        [Fact]
+        public void SetLevelAlsoAppliesToFormattedMessages()
+        {
+            var logger = new ActualLogger();
+            logger.SetLevel(LogLevel.Info);
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                logger.Info("value {0}", 42);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("[Info] value 42", output.ToString());
         }
 
         private Word.ContentControl Add(Word.WdContentControlType type, string title)

@@ -228,15 +228,14 @@ namespace SeldaNix.Helpers.log
         }
 
         /// <summary>
-        /// The formatting overloads test Config.LogLevel before formatting, so suppressed messages
-        /// skip the cost of string.Format. The final write tests _logLevel instead, so a level set
-        /// through SetLevel is applied only after formatting.
+        /// The formatting overloads test the level before formatting, so suppressed messages skip
+        /// the cost of string.Format.
         /// </summary>
         private void Log(string msg, LogLevel level, object o)
         {
-            // A message is dropped when the configured level compares lower than the message's
+            // A message is dropped when the logger's level compares lower than the message's
             // level. The enum order therefore defines verbosity.
-            if (Config.LogLevel < level)
+            if (Level < level)
                 return;
 
             // string.Format throws FormatException when msg refers to a placeholder index beyond
@@ -248,7 +247,7 @@ namespace SeldaNix.Helpers.log
 
         private void Log(string msg, LogLevel level, object o1, object o2)
         {
-            if (Config.LogLevel < level)
+            if (Level < level)
                 return;
 
             var m = $@"{string.Format(msg, o1, o2)}";
@@ -258,7 +257,7 @@ namespace SeldaNix.Helpers.log
 
         private void Log(string msg, LogLevel level, object o1, object o2, object o3)
         {
-            if (Config.LogLevel < level)
+            if (Level < level)
                 return;
 
             var m = $@"{string.Format(msg, o1, o2, o3)}";
@@ -272,7 +271,7 @@ namespace SeldaNix.Helpers.log
         /// </summary>
         private void Log(string msg, LogLevel level, params object[] o)
         {
-            if (Config.LogLevel < level)
+            if (Level < level)
                 return;
 
             var m = $@"{string.Format(msg, o)}";
@@ -307,6 +306,7 @@ namespace SeldaNix.Helpers.log
         /// </summary>
         internal IConfig Config = ConfigurationManager.Instance;
         private LogLevel _logLevel = LogLevel.Unknown;
+        private LogLevel Level => _logLevel == LogLevel.Unknown ? Config.LogLevel : _logLevel;
     }
 
 }
