@@ -61,6 +61,14 @@ namespace SeldaNix.Tests
         }
 
         [Fact]
+        public void ConfigurationSummaryListsTheValuesWithTheKeyRedacted()
+        {
+            var summary = Cfg.ConfigurationManager.LoadConfig().GetSummary();
+            Assert.Contains("LogLevel=Warn", summary);
+            Assert.Contains("EncryptionKey=--redacted--", summary);
+        }
+
+        [Fact]
         public void SetLevelAlsoAppliesToFormattedMessages()
         {
             var logger = new ActualLogger();

@@ -22,7 +22,7 @@ namespace SeldaNix.Helpers.configuration
         public ProxyInfo ProxyInfo { get; set; }
 
         /// <summary>
-        /// Gets a list of the fields and their values formatted as key=value pairs joined by ';'.
+        /// Gets a list of the properties and their values formatted as key=value pairs joined by ';'.
         /// Redacted the encryption key. Used for diagnostic logging and exception reports
         /// </summary>
         /// <returns></returns>
@@ -30,7 +30,7 @@ namespace SeldaNix.Helpers.configuration
         {
             // Each entry is written as "Name=value" and the entries are joined with "; ". The
             // redaction works by exact name match, so renaming EncryptionKey would expose it.
-            var fields = typeof(Config).GetFields();
+            var fields = typeof(Config).GetProperties();
             var lst = new string[fields.Length];
 
             for (var i = 0; i < fields.Length; i++)
