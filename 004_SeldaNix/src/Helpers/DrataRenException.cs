@@ -29,6 +29,7 @@ namespace SeldaNix.Helpers
                             "Machine Name: " + Environment.MachineName + "\n\t" +
                             "Type: " + e.GetType() + "\n\t" +
                             "Message: " + e.Message + "\n\t" +
+                            "Debug Trace: " + debugTrace + "\n\t" +
                             "Time: " + DateTime.Now + " (" + DateTime.UtcNow.Ticks + ")\n\t" +
                             "StackTrace: " + e.StackTrace + "\n";
             Logger.Instance.Log(exception);
