@@ -7,7 +7,7 @@ namespace SeldaNix.Helpers
 {
     public class ProgressWorker
     {
-        public bool Active => _actionCount > 1;
+        public bool Active => _actionCount > 0;
 
         public static ProgressWorker Instance
         {
@@ -57,8 +57,8 @@ namespace SeldaNix.Helpers
         public void Start(Func<bool> doWorkAction)
         {
             if(!Active) _progress.Start();
-            doWorkAction();
             _actionCount++;
+            doWorkAction();
             End(null);
         }
 
