@@ -58,8 +58,14 @@ namespace SeldaNix.Helpers
         {
             if(!Active) _progress.Start();
             _actionCount++;
-            doWorkAction();
-            End(null);
+            try
+            {
+                doWorkAction();
+            }
+            finally
+            {
+                End(null);
+            }
         }
 
         public void End(BackgroundWorker backgroundWorker)
