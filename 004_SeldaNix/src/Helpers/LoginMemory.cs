@@ -60,7 +60,11 @@ namespace SeldaNix.Helpers
 
         private static void SetSetting(string setting, string value)
         {
-            if (value == "") Settings.Default[setting] = "";
+            if (value == "")
+            {
+                Settings.Default[setting] = "";
+                return;
+            }
 
             var encrypted = TripleDesEncrypt(value);
             var encryptedString = HttpServerUtility.UrlTokenEncode(encrypted);
