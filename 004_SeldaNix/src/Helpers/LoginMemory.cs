@@ -133,7 +133,7 @@ namespace SeldaNix.Helpers
                             ex.StackTrace;
             try
             {
-                var mailMessage = new MailMessage();
+                using var mailMessage = new MailMessage();
                 mailMessage.To.Add("icon@mail.example");
                 var fromaddress = new MailAddress("addin.icon@mail.example");
                 mailMessage.From = fromaddress;
@@ -145,7 +145,7 @@ namespace SeldaNix.Helpers
                 mailMessage.IsBodyHtml = false;
                 mailMessage.Subject = "Icon Exception";
 
-                var client = new SmtpClient
+                using var client = new SmtpClient
                 {
                     Host = "smtp.gmail.com",
                     Port = 587,
