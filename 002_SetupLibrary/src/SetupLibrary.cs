@@ -30,7 +30,6 @@ namespace SetupLibrary
             {
                 string url = this.Context.Parameters["urlValue"];
                 string editUrl = this.Context.Parameters["urlEditValue"];
-                string ssoAuthen = this.Context.Parameters["ssoAuthen"];
 
                 UserSettings settings = UserSettings.getInstance();
                 // With no address passed and none stored, editing is forced on so users can still
