@@ -326,7 +326,7 @@ namespace RendaVex.Tests
             Assert.Equal(new[] { 0, 1, 2 }, new[] { "File Name", "Category", "Author" }.Select(t => settings.ColumnHeaders[t].DisplayIndex));
 
             settings.save(true);
-            typeof(UserSettings).GetField("local", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(UserSettings).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Assert.Equal(new[] { "File Name", "Category", "Author" }, UserSettings.getInstance().ColumnHeaders.Keys.Take(3));
         }
     }

@@ -19,7 +19,7 @@ namespace Galsator.Common.Helpers
         private string deletedStoreLocation;
         private Dictionary<string, string> deleted = new Dictionary<string, string>();
 
-        private static TCDataStore local = null;
+        private static TCDataStore instance = null;
         public static Microsoft.Office.Interop.Word._Application applicationWord = null;
         public static Microsoft.Office.Interop.Excel._Application applicationExcel = null;
         public static Microsoft.Office.Interop.PowerPoint._Application applicationPpt = null;
@@ -67,11 +67,11 @@ namespace Galsator.Common.Helpers
         /// </summary>
         public static TCDataStore getInstance()
         {
-            if (local == null)
+            if (instance == null)
             {
-                local = new TCDataStore();
+                instance = new TCDataStore();
             }
-            return local;
+            return instance;
         }
 
         /// <summary>

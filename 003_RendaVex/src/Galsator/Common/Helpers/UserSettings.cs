@@ -13,7 +13,7 @@ namespace Galsator.Common.Helpers
     /// </summary>
     public class UserSettings
     {
-        private static UserSettings local;
+        private static UserSettings instance;
 
         private static readonly string[] columnTexts =
         {
@@ -69,11 +69,11 @@ namespace Galsator.Common.Helpers
 
         public static UserSettings getInstance()
         {
-            if (local == null)
+            if (instance == null)
             {
-                local = load();
+                instance = load();
             }
-            return local;
+            return instance;
         }
 
         private static UserSettings load()
