@@ -30,11 +30,11 @@ namespace SolsaRio.Manager
             controller = new Controller(officeService);
         }
 
-        public CreateSubFolder createSubFolder(string item, FolderObject parentFolder)
+        public CreateSubFolder createSubFolder(string name, FolderObject parentFolder)
         {
             try
             {
-                return (CreateSubFolder)controller.createSubFolder(item, parentFolder);
+                return (CreateSubFolder)controller.createSubFolder(name, parentFolder);
             }
             catch (Exception e)
             {
