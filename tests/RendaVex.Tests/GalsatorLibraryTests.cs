@@ -287,9 +287,9 @@ namespace RendaVex.Tests
                 Assert.Contains("Illegal characters", Assert.ThrowsAny<Exception>(() => controller.createSubFolder("a:b", matter)).Message);
                 Assert.Contains("not of a legal form.", Assert.ThrowsAny<Exception>(() => controller.createSubFolder("   ", matter)).Message);
                 Assert.Contains("less than 248 characters.", Assert.ThrowsAny<Exception>(() => controller.createSubFolder(new string('a', 248), matter)).Message);
-                Assert.Equal(2, controller.createSubFolder("Notes", service.GetFolder("FOLD_E3")));
-                Assert.Equal(1, controller.createSubFolder("Notes", new FolderObject { Id = "FOLD_404" }));
-                Assert.Equal(3, controller.createSubFolder("Notes", matter));
+                Assert.Equal(Controller.FAILED_NO_RIGHTS, controller.createSubFolder("Notes", service.GetFolder("FOLD_E3")));
+                Assert.Equal(Controller.FAILED_DELETED, controller.createSubFolder("Notes", new FolderObject { Id = "FOLD_404" }));
+                Assert.Equal(Controller.SUCCESS, controller.createSubFolder("Notes", matter));
                 Assert.Equal("Notes", service.GetSubFolders(matter).Single().Name);
                 Assert.Throws<InvalidNameException>(() => controller.createSubFolder("notes", matter));
                 Assert.Empty(session.Handled);
