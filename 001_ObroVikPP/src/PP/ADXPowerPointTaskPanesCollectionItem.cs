@@ -121,7 +121,7 @@ namespace ObroVik.PP
     [Browsable(false), Description("Creates an instance of the ADXPowerPointTaskPane or finds existing an instance and shows it.")]
     public void ShowTaskPane()
     {
-      ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPane.CreateTaskPaneInstance");
+      ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.ShowTaskPane");
 
       try
       {
@@ -181,7 +181,7 @@ namespace ObroVik.PP
     [Browsable(false), Description("Creates an instance of the ADXExcelTaskPane and shows it. If the instance exists, fires an exception.")]
     public ADXPowerPointTaskPane CreateTaskPaneInstance()
     {
-      ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPane.CreateTaskPaneInstance");
+      ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.CreateTaskPaneInstance");
 
       using (PowerPointContextArgs ContextArguments = new PowerPointContextArgs(this.FormsManager))
       {
@@ -413,7 +413,7 @@ namespace ObroVik.PP
       {
         if (!Globals.CompareADXStrings(this.taskPaneClassName, value))
         {
-          ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetFormClassName");
+          ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetTaskPaneClassName");
 
           this.taskPaneClassName = value;
           if (!DesignMode)
@@ -545,7 +545,7 @@ namespace ObroVik.PP
         {
             if (this.restoreFromMinimizedState != value)
             {
-                Log.AddMessage("SetExpandFromMinimizedState");
+                Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetRestoreFromMinimizedState");
 
                 this.restoreFromMinimizedState = value;
             }
@@ -625,7 +625,7 @@ namespace ObroVik.PP
         {
             if (this.allowedDropPositions != value)
             {
-                Log.AddMessage("ADXPowerPointTaskPaneCollectionItem.SetAllowedDropRegions");
+                Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetAllowedDropPositions");
 
                 this.allowedDropPositions = value;
                 // The current dock is re-added after a plain assignment. This means a value that
