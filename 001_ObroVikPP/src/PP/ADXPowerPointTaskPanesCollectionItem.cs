@@ -176,9 +176,9 @@ namespace ObroVik.PP
     }
 
     /// <summary>
-    /// Creates an instance of the ADXExcelTaskPane and shows it. If the instance exists, fires an exception.
+    /// Creates an instance of the ADXPowerPointTaskPane without showing it. If an instance exists, reports an error and returns null.
     /// </summary>
-    [Browsable(false), Description("Creates an instance of the ADXExcelTaskPane and shows it. If the instance exists, fires an exception.")]
+    [Browsable(false), Description("Creates an instance of the ADXPowerPointTaskPane without showing it. If an instance exists, reports an error and returns null.")]
     public ADXPowerPointTaskPane CreateTaskPaneInstance()
     {
       ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.CreateTaskPaneInstance");
@@ -381,9 +381,9 @@ namespace ObroVik.PP
       }
     }
     /// <summary>
-    /// If false, the Minimized state will be unavailable through the user interface for the region showing an instance of ADXPowerPointTaskPane whose class name is specified in the FormClassName property.
+    /// If false, the Minimized state will be unavailable through the user interface for the region showing an instance of ADXPowerPointTaskPane whose class name is specified in the TaskPaneClassName property.
     /// </summary>
-    [DefaultValue(true), Browsable(true), Description("If false, the Minimized state will be unavailable through the user interface for the region showing an instance of ADXPowerPointTaskPane whose class name is specified in the FormClassName property.")]
+    [DefaultValue(true), Browsable(true), Description("If false, the Minimized state will be unavailable through the user interface for the region showing an instance of ADXPowerPointTaskPane whose class name is specified in the TaskPaneClassName property.")]
     public bool IsMinimizedStateAllowed
     {
       get { return this.isMinimizedStateAllowed; }
@@ -553,9 +553,9 @@ namespace ObroVik.PP
     }
 
     /// <summary>
-    /// Returns or sets a Boolean value specifying if the user can drag-and-drop forms created by the current ADXPowerPointTaskPanesCollectionItem to the regions specified by the AllowedDropRegions property of the same ADXPowerPointTaskPanesCollectionItem.
+    /// Returns or sets a Boolean value specifying if the user can drag-and-drop forms created by the current ADXPowerPointTaskPanesCollectionItem to the regions specified by the AllowedDropPositions property of the same ADXPowerPointTaskPanesCollectionItem.
     /// </summary>
-    [Browsable(true), SupportedInVisualDesigner, DefaultValue(false), Description("Returns or sets a Boolean value specifying if the user can drag-and-drop forms created by the current ADXPowerPointTaskPanesCollectionItem to the regions specified by the AllowedDropRegions property of the same ADXPowerPointTaskPanesCollectionItem.")]
+    [Browsable(true), SupportedInVisualDesigner, DefaultValue(false), Description("Returns or sets a Boolean value specifying if the user can drag-and-drop forms created by the current ADXPowerPointTaskPanesCollectionItem to the regions specified by the AllowedDropPositions property of the same ADXPowerPointTaskPanesCollectionItem.")]
     public bool IsDragDropAllowed
     {
         get { return this.isDragDropAllowed; }
