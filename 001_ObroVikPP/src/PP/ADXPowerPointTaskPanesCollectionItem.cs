@@ -125,9 +125,9 @@ namespace ObroVik.PP
 
       try
       {
-        using (PowerPointContextArgs ContextArguments = new PowerPointContextArgs(this.FormsManager))
+        using (PowerPointContextArgs context = new PowerPointContextArgs(this.FormsManager))
         {
-          ADXPowerPointTaskPane form = this.FindForm(ContextArguments.HostHandle);
+          ADXPowerPointTaskPane form = this.FindForm(context.HostHandle);
           if (form != null)
           {
             // The developer-hidden flag is cleared first so that ShowForm will display a pane
@@ -135,7 +135,7 @@ namespace ObroVik.PP
             form.MarkHiddenByDeveloper(false);
           }
 
-          this.FormsManager.ShowForm(this, ContextArguments);
+          this.FormsManager.ShowForm(this, context);
         }
       }
       catch (Exception error)
@@ -154,20 +154,20 @@ namespace ObroVik.PP
       get { return this.collection; }
     }
 
-    internal ADXPowerPointTaskPane GetCurrentTaskPaneInstance(EmbeddedFormStates EmbeddedFormState)
+    internal ADXPowerPointTaskPane GetCurrentTaskPaneInstance(EmbeddedFormStates formState)
     {
-      IntPtr ActiveWindow = (IntPtr)WindowsAPI.GetActiveWindow(Globals.PowerPointWindowClassName);
+      IntPtr activeWindow = (IntPtr)WindowsAPI.GetActiveWindow(Globals.PowerPointWindowClassName);
 
-      foreach (ADXPowerPointTaskPane TaskPane in this.TaskPaneInstances)
+      foreach (ADXPowerPointTaskPane taskPane in this.TaskPaneInstances)
       {
-        if(   (EmbeddedFormState == EmbeddedFormStates.Visible && TaskPane.Visible)
-           || (EmbeddedFormState == EmbeddedFormStates.Active && TaskPane.Visible && TaskPane.Active)  )
+        if(   (formState == EmbeddedFormStates.Visible && taskPane.Visible)
+           || (formState == EmbeddedFormStates.Active && taskPane.Visible && taskPane.Active)  )
         {
           // A pane matches when the active window is either the pane itself or the program window
           // it is attached to.
-          if(ActiveWindow == TaskPane.Handle || (IntPtr)ActiveWindow == TaskPane.CurrentPowerPointWindowHandle)
+          if(activeWindow == taskPane.Handle || (IntPtr)activeWindow == taskPane.CurrentPowerPointWindowHandle)
           {
-            return TaskPane;
+            return taskPane;
           }
         }
       }
@@ -183,7 +183,7 @@ namespace ObroVik.PP
     {
       ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.CreateTaskPaneInstance");
 
-      using (PowerPointContextArgs ContextArguments = new PowerPointContextArgs(this.FormsManager))
+      using (PowerPointContextArgs context = new PowerPointContextArgs(this.FormsManager))
       {
         try
         {
@@ -194,8 +194,8 @@ namespace ObroVik.PP
             throw (new Exception("An instance of ADXPowerPointTaskPane already exists."));
           }
 
-          ADXPowerPointTaskPane TaskPane = FormsManager.CreateTaskPaneInstance(this, ContextArguments.HostHandle);
-          return TaskPane;
+          ADXPowerPointTaskPane taskPane = FormsManager.CreateTaskPaneInstance(this, context.HostHandle);
+          return taskPane;
         }
         catch (Exception error)
         {
@@ -699,7 +699,7 @@ namespace ObroVik.PP
         return this.Collection.Owner.CallingAssembly.GetName().Name + "." + this.TaskPaneClassName;
       }
     }
-    internal void SetAppWindowProperty(PowerPointContextArgs ContextArguments,
+    internal void SetAppWindowProperty(PowerPointContextArgs context,
         ref AppWindowProperty appWindowProperty)
     {
       AdxItemType itemType = FormsManager.GetAdxItemType(this);
@@ -707,9 +707,9 @@ namespace ObroVik.PP
       // is left exactly as the caller passed it.
       if ((int)itemType > 0)
       {
-        appWindowProperty.HostHandle = ContextArguments.HostHandle;
+        appWindowProperty.HostHandle = context.HostHandle;
         appWindowProperty.ItemType = (int)itemType;
-        appWindowProperty.WindowHandle = Utils.GetAppWindowHandle((int)FormsManager.PowerPointVersion, itemType, ContextArguments.HostHandle);
+        appWindowProperty.WindowHandle = Utils.GetAppWindowHandle((int)FormsManager.PowerPointVersion, itemType, context.HostHandle);
         appWindowProperty.Offset = 0;
         appWindowProperty.Layout = (int)FormsManager.GetAdxLayout(this, (AdxItemType)appWindowProperty.ItemType);
         appWindowProperty.ContainerType = 0;
@@ -772,42 +772,42 @@ namespace ObroVik.PP
       }
     }
 
-    internal ADXPowerPointTaskPane FindForm(IntPtr HostHandle)
+    internal ADXPowerPointTaskPane FindForm(IntPtr hostHandle)
     {
-      foreach (ADXPowerPointTaskPane TaskPane in this.TaskPaneInstances)
+      foreach (ADXPowerPointTaskPane taskPane in this.TaskPaneInstances)
       {
-        if (TaskPane.HostHandle == HostHandle)
+        if (taskPane.HostHandle == hostHandle)
         {
-          return TaskPane;
+          return taskPane;
         }
       }
       return null;
     }
 
-    internal ADXPowerPointTaskPane CreateTaskPane(Type TaskPaneClassType)
+    internal ADXPowerPointTaskPane CreateTaskPane(Type taskPaneClassType)
     {
       if (this.FormsManager.CallingAssembly == null) return null;
         
-      object TaskPane = null;
+      object taskPane = null;
       // An explicit type takes precedence. Otherwise the pane is created by name from the calling
       // assembly, and a class that isn't found yields null.
-      if (TaskPaneClassType != null) TaskPane = Activator.CreateInstance(TaskPaneClassType);
-      else TaskPane = this.FormsManager.CallingAssembly.CreateInstance(this.AssemblyTaskPaneClassName);
+      if (taskPaneClassType != null) taskPane = Activator.CreateInstance(taskPaneClassType);
+      else taskPane = this.FormsManager.CallingAssembly.CreateInstance(this.AssemblyTaskPaneClassName);
       
-      if (TaskPane == null)
+      if (taskPane == null)
       {
         return null;
       }
       else 
       {
-        if (TaskPane is ADXPowerPointTaskPane)
+        if (taskPane is ADXPowerPointTaskPane)
         {
           // The pane is cached before Initialize, so it is already in the instance list while it
           // initializes.
-          this.taskPaneInstances.Add((ADXPowerPointTaskPane)TaskPane);
-          (TaskPane as ADXPowerPointTaskPane).Initialize(this.FormsManager,this);
-          (TaskPane as ADXForm).UpdateColor((int)this.FormsManager.PowerPointVersion, true);
-          return TaskPane as ADXPowerPointTaskPane;
+          this.taskPaneInstances.Add((ADXPowerPointTaskPane)taskPane);
+          (taskPane as ADXPowerPointTaskPane).Initialize(this.FormsManager,this);
+          (taskPane as ADXForm).UpdateColor((int)this.FormsManager.PowerPointVersion, true);
+          return taskPane as ADXPowerPointTaskPane;
         }
         else 
         {
@@ -882,13 +882,13 @@ namespace ObroVik.PP
       }
     }
 
-    internal void HideFormsByHostHandle(IntPtr HostHandle)
+    internal void HideFormsByHostHandle(IntPtr hostHandle)
     {
       for (int i = 0; i < this.TaskPaneInstances.Count; i++)
       {
         if (this.TaskPaneInstances[i] != null)
         {
-          if (this.TaskPaneInstances[i].HostHandle == HostHandle)
+          if (this.TaskPaneInstances[i].HostHandle == hostHandle)
           {
             this.TaskPaneInstances[i].AdxPPHide(true);
           }
@@ -899,18 +899,18 @@ namespace ObroVik.PP
     {
       try
       {
-        foreach (ADXPowerPointTaskPane TaskPane in this.TaskPaneInstances)
+        foreach (ADXPowerPointTaskPane taskPane in this.TaskPaneInstances)
         {
-          if (TaskPane != null)
+          if (taskPane != null)
           {
-            if (TaskPane.Visible)
+            if (taskPane.Visible)
             {
               // Panes locked visible are left in place. Other visible panes are hidden and
               // re-shown so their layout picks up the changed setting.
-              if (!TaskPane.LockVisible)
+              if (!taskPane.LockVisible)
               {
-                TaskPane.AdxPPHide(true);
-                this.FormsManager.TryShow(TaskPane);
+                taskPane.AdxPPHide(true);
+                this.FormsManager.TryShow(taskPane);
               }
             }
           }
