@@ -156,7 +156,7 @@ namespace ObroVik.PP
 
     internal ADXPowerPointTaskPane GetCurrentTaskPaneInstance(EmbeddedFormStates formState)
     {
-      IntPtr activeWindow = (IntPtr)WindowsAPI.GetActiveWindow(Globals.PowerPointWindowClassName);
+      IntPtr activeWindow = WindowsAPI.GetActiveWindow(Globals.PowerPointWindowClassName);
 
       foreach (ADXPowerPointTaskPane taskPane in this.TaskPaneInstances)
       {
@@ -165,7 +165,7 @@ namespace ObroVik.PP
         {
           // A pane matches when the active window is either the pane itself or the program window
           // it is attached to.
-          if(activeWindow == taskPane.Handle || (IntPtr)activeWindow == taskPane.CurrentPowerPointWindowHandle)
+          if(activeWindow == taskPane.Handle || activeWindow == taskPane.CurrentPowerPointWindowHandle)
           {
             return taskPane;
           }
@@ -226,7 +226,7 @@ namespace ObroVik.PP
           }
           else
           {
-            IntPtr activeWindow = (IntPtr)WindowsAPI.GetActiveWindow(this.FormsManager.WindowClassName);
+            IntPtr activeWindow = WindowsAPI.GetActiveWindow(this.FormsManager.WindowClassName);
             // When no program window of the expected class is active, the main window is looked up
             // by the active document window's caption instead.
             if (activeWindow == IntPtr.Zero)
@@ -235,13 +235,13 @@ namespace ObroVik.PP
               {
                 if (window != null)
                   activeWindow = Utils.FindMainWindowInProcess(WindowsAPI.GetDesktopWindow(), window.Caption,
-                      Utils.PowerPointWindowClass((int)this.FormsManager.PowerPointVersion), false);
+                      Utils.PowerPointWindowClass(this.FormsManager.PowerPointVersion), false);
               }                
             }
 
             foreach (ADXPowerPointTaskPane taskPane in taskPaneInstances)
             {
-              if (activeWindow == taskPane.Handle || (IntPtr)activeWindow == taskPane.CurrentPowerPointWindowHandle)
+              if (activeWindow == taskPane.Handle || activeWindow == taskPane.CurrentPowerPointWindowHandle)
               {
                 return taskPane;
               }
@@ -709,11 +709,11 @@ namespace ObroVik.PP
       {
         appWindowProperty.HostHandle = context.HostHandle;
         appWindowProperty.ItemType = (int)itemType;
-        appWindowProperty.WindowHandle = Utils.GetAppWindowHandle((int)FormsManager.PowerPointVersion, itemType, context.HostHandle);
+        appWindowProperty.WindowHandle = Utils.GetAppWindowHandle(FormsManager.PowerPointVersion, itemType, context.HostHandle);
         appWindowProperty.Offset = 0;
         appWindowProperty.Layout = (int)FormsManager.GetAdxLayout(this, (AdxItemType)appWindowProperty.ItemType);
         appWindowProperty.ContainerType = 0;
-        appWindowProperty.HostVersion = (int)this.FormsManager.PowerPointVersion;
+        appWindowProperty.HostVersion = this.FormsManager.PowerPointVersion;
         appWindowProperty.Splitter = (int)this.Splitter;
         appWindowProperty.AlwaysShowHeader = this.AlwaysShowHeader;
         appWindowProperty.CloseButton = this.CloseButton;
@@ -806,7 +806,7 @@ namespace ObroVik.PP
           // initializes.
           this.taskPaneInstances.Add((ADXPowerPointTaskPane)taskPane);
           (taskPane as ADXPowerPointTaskPane).Initialize(this.FormsManager,this);
-          (taskPane as ADXForm).UpdateColor((int)this.FormsManager.PowerPointVersion, true);
+          (taskPane as ADXForm).UpdateColor(this.FormsManager.PowerPointVersion, true);
           return taskPane as ADXPowerPointTaskPane;
         }
         else 
@@ -835,7 +835,7 @@ namespace ObroVik.PP
 
     internal int PowerPointVersion
     {
-      get { return (int)this.FormsManager.PowerPointVersion; }
+      get { return this.FormsManager.PowerPointVersion; }
     }
 
     internal void HideAllForms()
