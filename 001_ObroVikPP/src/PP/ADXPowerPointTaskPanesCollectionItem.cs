@@ -121,7 +121,7 @@ namespace ObroVik.PP
     [Browsable(false), Description("Creates an instance of the ADXPowerPointTaskPane or finds existing an instance and shows it.")]
     public void ShowTaskPane()
     {
-      ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.ShowTaskPane");
+      Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.ShowTaskPane");
 
       try
       {
@@ -181,7 +181,7 @@ namespace ObroVik.PP
     [Browsable(false), Description("Creates an instance of the ADXPowerPointTaskPane without showing it. If an instance exists, reports an error and returns null.")]
     public ADXPowerPointTaskPane CreateTaskPaneInstance()
     {
-      ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.CreateTaskPaneInstance");
+      Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.CreateTaskPaneInstance");
 
       using (PowerPointContextArgs context = new PowerPointContextArgs(this.FormsManager))
       {
@@ -413,7 +413,7 @@ namespace ObroVik.PP
       {
         if (!Globals.CompareADXStrings(this.taskPaneClassName, value))
         {
-          ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetTaskPaneClassName");
+          Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetTaskPaneClassName");
 
           this.taskPaneClassName = value;
           if (!DesignMode)
@@ -436,7 +436,7 @@ namespace ObroVik.PP
       {
         if (this.enabled != value)
         {
-          ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetEnabled");
+          Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetEnabled");
 
           this.enabled = value;
           if (!DesignMode)
@@ -457,7 +457,7 @@ namespace ObroVik.PP
       get { return this.splitter; }
       set
       {
-        ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetSplitter");
+        Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetSplitter");
         this.splitter = value;
       }
     }
@@ -482,7 +482,7 @@ namespace ObroVik.PP
                 if (this.splitterSize < 4)
                     this.splitterSize = 4;
 
-                ObroVik.Extensions.Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetSplitterSize");
+                Log.AddMessage("ADXPowerPointTaskPanesCollectionItem.SetSplitterSize");
 
                 // Existing panes receive the clamped size at once, so live instances stay in step
                 // with the setting.
