@@ -194,8 +194,7 @@ namespace ObroVik.PP
             throw (new Exception("An instance of ADXPowerPointTaskPane already exists."));
           }
 
-          ADXPowerPointTaskPane taskPane = FormsManager.CreateTaskPaneInstance(this, context.HostHandle);
-          return taskPane;
+          return FormsManager.CreateTaskPaneInstance(this, context.HostHandle);
         }
         catch (Exception error)
         {
