@@ -73,7 +73,7 @@ namespace SeldaNix.Helpers
 
         private static byte[] TripleDesEncrypt(string toEncrypt)
         {
-            var debugTrace = "Utils::TripleDESEncrypt()";
+            var debugTrace = "LoginMemory::TripleDesEncrypt()";
             try
             {
                 var toEncryptArray = Encoding.UTF8.GetBytes(toEncrypt);
@@ -99,7 +99,7 @@ namespace SeldaNix.Helpers
 
         private static string TripleDesDecrypt(byte[] toDecryptArray)
         {
-            var debugTrace = "Utils::TripleDESDecrypt()";
+            var debugTrace = "LoginMemory::TripleDesDecrypt()";
             try
             {
                 var keyArray = Encoding.UTF8.GetBytes("REPLACE_WITH_KEY");
