@@ -107,7 +107,7 @@ namespace SeldaNix.Helpers
             }
             catch (Exception ex)
             {
-                throw new DrataRenException(ex, "UpdatedLoggedInStatus");
+                throw new DrataRenException(ex, "UpdateLoggedInStatus()");
             }
         }
 

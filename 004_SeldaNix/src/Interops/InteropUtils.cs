@@ -127,7 +127,7 @@ namespace SeldaNix.Interops
             catch (Exception ex)
             {
                 DrataRenException.HandleException(ex,
-                    "InteropUtils::ReadBrimerexProperty(" + doc + ", " + propertyName + ")");
+                    "InteropUtils::ReadDocumentProperty(" + doc + ", " + propertyName + ")");
                 return null;
             }
         }

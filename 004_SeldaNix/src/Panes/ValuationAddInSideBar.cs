@@ -153,7 +153,7 @@ namespace SeldaNix.Panes
             }
             catch (Exception exception)
             {
-                DrataRenException.HandleException(exception, "ValuationAddInSideBar::browser_Navigated()");
+                DrataRenException.HandleException(exception, "ValuationAddInSideBar::ValuationAddInSideBar_Load()");
             }
         }
 
@@ -240,7 +240,7 @@ namespace SeldaNix.Panes
             }
             catch (Exception exception)
             {
-                DrataRenException.HandleException(exception, "ValuationAddInSideBar::browser_OnDomClick()");
+                DrataRenException.HandleException(exception, "ValuationAddInSideBar::webBrowser_OnDomClick()");
             }
         }
 
@@ -418,7 +418,7 @@ namespace SeldaNix.Panes
                 }
                 else
                     DrataRenException.HandleException(ex,
-                                                           "ValuationAddInSideBar::InsertMergeField(Category:" +
+                                                           "ValuationAddInSideBar::InsertValuationMergeField(Category:" +
                                                            category + "; MergeField:" + mergeField + ")");
             }
         }
