@@ -389,7 +389,7 @@ namespace SeldaNix.Panes
                             _module.WordApp.Selection.InsertAfter(result);
                             // Moves the caret one past the control's end, so the next insert lands
                             // outside this control.
-                            _module.WordApp.Application.Selection.Start = (int) ctrl.Range.End + 1;
+                            _module.WordApp.Application.Selection.Start = ctrl.Range.End + 1;
                         }
                     }
                 }
