@@ -34,7 +34,7 @@ namespace SeldaNix.Browsers
 
         public string GetDocumentElementAttribute(string elementId, string attributeId)
         {
-            var e = ((GeckoDomDocument) Document)?.GetElementById(elementId);
+            var e = Document?.GetElementById(elementId);
             return e?.GetAttribute(attributeId);
         }
 
@@ -62,7 +62,7 @@ namespace SeldaNix.Browsers
         private void webBrowser_OnDomClick(object sender, DomMouseEventArgs e)
         {
             // The title selects the page handling, so clicks on any other page are ignored.
-            var pageTitle = ((GeckoDomDocument) Document).Title;
+            var pageTitle = Document.Title;
 
 
             if (pageTitle != "Valuation Merge Fields Tree") return;
@@ -74,7 +74,7 @@ namespace SeldaNix.Browsers
             // Segments without a '~' give one value and are ignored.
             if (val.Length < 2) return;
 
-            MouseClickNavigator.RedirectForValuationMergeField(((GeckoDomDocument) Document).Title, val[0], val[1]);
+            MouseClickNavigator.RedirectForValuationMergeField(Document.Title, val[0], val[1]);
         }
 
 
