@@ -9,9 +9,9 @@ namespace SeldaNix.Helpers
     {
         private readonly string _debugTrace;
 
-        private System.Exception _ex;
+        private Exception _ex;
         // DrataRenException Constructors
-        public DrataRenException(System.Exception srcException, string debugTrace)
+        public DrataRenException(Exception srcException, string debugTrace)
             : base(srcException.Message, srcException.InnerException == null ? srcException : srcException.InnerException)
         {
             _ex = srcException;
@@ -21,7 +21,7 @@ namespace SeldaNix.Helpers
                 _debugTrace = debugTrace;
         }
 
-        internal static void HandleException(System.Exception ex, string debugTrace)
+        internal static void HandleException(Exception ex, string debugTrace)
         {
             var e = ex.InnerException ?? ex;
 
