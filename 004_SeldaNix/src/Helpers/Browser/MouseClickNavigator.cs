@@ -41,11 +41,11 @@ namespace SeldaNix.Helpers.Browser
 
                 // For example, the match "[Property~Address]" yields "Property" and "Address". Any
                 // parts after the second are ignored.
-                var valueationMergeFields = valuationMergeFieldPath.Replace("[", "").Replace("]", "").Split('~');
+                var valuationMergeFields = valuationMergeFieldPath.Replace("[", "").Replace("]", "").Split('~');
 
                 //ensure valuationMergeFields has two elements on it
-                if (valueationMergeFields.Length > 1)
-                    RedirectForValuationMergeField(title, valueationMergeFields[0], valueationMergeFields[1]);
+                if (valuationMergeFields.Length > 1)
+                    RedirectForValuationMergeField(title, valuationMergeFields[0], valuationMergeFields[1]);
             }
             catch (Exception ex)
             {
