@@ -97,7 +97,7 @@ namespace SeldaNix.Browsers
         {
             // Resolved before the switch because Redirect needs the hosting form, which may be
             // null if the control has no form.
-            var form1 = FindForm();
+            var parentForm = FindForm();
 
             switch (e.MouseButtonsPressed)
             {
@@ -114,19 +114,19 @@ namespace SeldaNix.Browsers
                             {
                                 // The search box's element, not the button, is passed on, so the
                                 // redirect can read the value that was typed.
-                                var ss = Document.GetElementById("CompanySearchControl_SearchValue");
-                                if (ss != null)
+                                var valueElement = Document.GetElementById("CompanySearchControl_SearchValue");
+                                if (valueElement != null)
                                 {
-                                    MouseClickNavigator.Redirect(form1, Document.Title, ss, "");
+                                    MouseClickNavigator.Redirect(parentForm, Document.Title, valueElement, "");
                                 }
                             }
 
                             if (target.Id == "DateSelectButton")
                             {
-                                var ss = Document.GetElementById("selValuationReport");
-                                if (ss != null)
+                                var valueElement = Document.GetElementById("selValuationReport");
+                                if (valueElement != null)
                                 {
-                                    MouseClickNavigator.Redirect(form1, Document.Title, ss, "");
+                                    MouseClickNavigator.Redirect(parentForm, Document.Title, valueElement, "");
                                 }
                             }
 
@@ -139,7 +139,7 @@ namespace SeldaNix.Browsers
 
                             if (target.Id == null && target.OuterHtml.ToLower().StartsWith("<a") && Document.Title == "Valuation Company Selection")
                             {
-                                MouseClickNavigator.Redirect(form1, Document.Title, target, "");
+                                MouseClickNavigator.Redirect(parentForm, Document.Title, target, "");
                             }
                         }
                     }
