@@ -16,28 +16,28 @@ namespace SeldaNix.Interops
     internal class InteropUtils
     {
         /// <summary>
-        ///     Gets value of Custom Doc Property from the word doc for the given strIndex
+        ///     Gets value of Custom Doc Property from the word doc for the given property
         /// </summary>
         /// <param name="module"></param>
-        /// <param name="strIndex"></param>
+        /// <param name="property"></param>
         /// <returns></returns>
         internal string GetBrimerexProperty(AddinModule module,
-            DrataRenEnums.WdDocumentProperties strIndex)
+            DrataRenEnums.WdDocumentProperties property)
         {
             try
             {
                 var doc = module.WordApp.ActiveDocument;
                 //Get the Custom Document Properties
-                var CollCDP = doc.CustomDocumentProperties;
-                Type oType = CollCDP.GetType();
+                var customProperties = doc.CustomDocumentProperties;
+                Type oType = customProperties.GetType();
 
                 // Now call Item on that object.
                 try
                 {
-                    object oIndex = strIndex.ToString();
+                    object oIndex = property.ToString();
                     var myProperty = oType.InvokeMember("Item",
                         System.Reflection.BindingFlags.GetProperty,
-                        null, CollCDP, new[] { oIndex });
+                        null, customProperties, new[] { oIndex });
 
                     Type oType2 = myProperty.GetType();
                     return oType2.InvokeMember("Value",
