@@ -240,9 +240,7 @@ namespace SeldaNix.Helpers.log
 
             // string.Format throws FormatException when msg refers to a placeholder index beyond
             // the supplied arguments.
-            var m = $@"{string.Format(msg, o)}";
-
-            Log(m, level);
+            Log(string.Format(msg, o), level);
         }
 
         private void Log(string msg, LogLevel level, object o1, object o2)
@@ -250,9 +248,7 @@ namespace SeldaNix.Helpers.log
             if (Level < level)
                 return;
 
-            var m = $@"{string.Format(msg, o1, o2)}";
-
-            Log(m, level);
+            Log(string.Format(msg, o1, o2), level);
         }
 
         private void Log(string msg, LogLevel level, object o1, object o2, object o3)
@@ -260,9 +256,7 @@ namespace SeldaNix.Helpers.log
             if (Level < level)
                 return;
 
-            var m = $@"{string.Format(msg, o1, o2, o3)}";
-
-            Log(m, level);
+            Log(string.Format(msg, o1, o2, o3), level);
         }
 
         /// <summary>
@@ -274,9 +268,7 @@ namespace SeldaNix.Helpers.log
             if (Level < level)
                 return;
 
-            var m = $@"{string.Format(msg, o)}";
-
-            Log(m, level);
+            Log(string.Format(msg, o), level);
         }
 
         /// <summary>
@@ -297,8 +289,7 @@ namespace SeldaNix.Helpers.log
 
             // The output is the local time, then the level name in brackets, then the message, for
             // example "[...] [Warn] text".
-            var log = $@"[{DateTime.Now}] [{level}] {msg}";
-            Console.WriteLine(log);
+            Console.WriteLine($@"[{DateTime.Now}] [{level}] {msg}");
         }
         /// <summary>
         /// Instance is read once when the logger is created, so LoadConfig has to run before any
