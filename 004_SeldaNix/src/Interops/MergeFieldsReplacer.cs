@@ -53,8 +53,7 @@ namespace SeldaNix.Interops
                     var key = tagData[0].Replace("[", "").Replace("]", "");
                     var value = dict[key];
 
-                    var details1 = new ContentControlDetails {TagTitle = key, TagValue = value};
-                    details.Add(cc, details1);
+                    details.Add(cc, new ContentControlDetails {TagTitle = key, TagValue = value});
                 }
 
                 foreach (var key in details.Keys)
@@ -68,8 +67,7 @@ namespace SeldaNix.Interops
                     else if (imageContentControls.Contains(key))
                     {
                         key.Range.Text = "";
-                        var html = value;
-                        var cleanImage = Regex.Replace(html, "<[^>]*>", string.Empty).Trim();
+                        var cleanImage = Regex.Replace(value, "<[^>]*>", string.Empty).Trim();
                         if (cleanImage == string.Empty) continue;
                         var newImage = key.Range.InlineShapes.AddPicture(cleanImage);
                         newImage.Height = 200;
