@@ -69,12 +69,12 @@ namespace SeldaNix.Browsers
 
             // The link target shown in the status text ends in a segment like "[a~b]"; its
             // brackets are removed and it is split on '~' into two values.
-            var eleId = ((GeckoWebBrowser) sender).StatusText.Split('/').Last();
-            var val = eleId.Replace("[", "").Replace("]", "").Split('~');
+            var lastSegment = ((GeckoWebBrowser) sender).StatusText.Split('/').Last();
+            var parts = lastSegment.Replace("[", "").Replace("]", "").Split('~');
             // Segments without a '~' give one value and are ignored.
-            if (val.Length < 2) return;
+            if (parts.Length < 2) return;
 
-            MouseClickNavigator.RedirectForValuationMergeField(Document.Title, val[0], val[1]);
+            MouseClickNavigator.RedirectForValuationMergeField(Document.Title, parts[0], parts[1]);
         }
 
 
