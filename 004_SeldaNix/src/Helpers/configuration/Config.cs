@@ -30,21 +30,21 @@ namespace SeldaNix.Helpers.configuration
         {
             // Each entry is written as "Name=value" and the entries are joined with "; ". The
             // redaction works by exact name match, so renaming EncryptionKey would expose it.
-            var fields = typeof(Config).GetProperties();
-            var lst = new string[fields.Length];
+            var properties = typeof(Config).GetProperties();
+            var pairs = new string[properties.Length];
 
-            for (var i = 0; i < fields.Length; i++)
+            for (var i = 0; i < properties.Length; i++)
             {
-                var key = fields[i].Name;
-                var value = $"{fields[i].GetValue(this)}";
+                var key = properties[i].Name;
+                var value = $"{properties[i].GetValue(this)}";
                 if (key == "EncryptionKey")
                 {
                     value = "--redacted--";
                 }
 
-                lst[i] = key + "=" + value;
+                pairs[i] = key + "=" + value;
             }
-            return string.Join("; ", lst);
+            return string.Join("; ", pairs);
         }
     }
 }
