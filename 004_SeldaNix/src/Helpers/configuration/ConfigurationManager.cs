@@ -18,28 +18,27 @@ namespace SeldaNix.Helpers.configuration
         /// </summary>
         private static void LoadValues(Type type, object instance, string prefix)
         {
-            var p = type.GetProperties();
-            foreach (var prop in p)
+            foreach (var prop in type.GetProperties())
             {
                 var name = prop.Name;
                 var configName = prefix + name;
 
                 var value = System.Configuration.ConfigurationManager.AppSettings[configName];
-                var ft = prop.PropertyType;
+                var propertyType = prop.PropertyType;
 
-                if (ft == typeof(int))
+                if (propertyType == typeof(int))
                 {
                     if (!int.TryParse(value, out var iv))
                         throw new ConfigurationException($"Configuration value {configName} is invalid. Expecting an int, found: {value}");
 
                     prop.SetValue(instance, iv);
                 }
-                else if (ft == typeof(string))
+                else if (propertyType == typeof(string))
                 {
                     // A missing string setting is stored as null, not as an empty string.
                     prop.SetValue(instance, value);
                 }
-                else if (ft == typeof(bool))
+                else if (propertyType == typeof(bool))
                 {
                     if (!bool.TryParse(value, out var bv))
                         throw new ConfigurationException($"Configuration value {configName} is invalid. Expecting a bool, found: {value}");
@@ -47,24 +46,24 @@ namespace SeldaNix.Helpers.configuration
                     prop.SetValue(instance, bv);
                     
                 }
-                else if (ft.IsEnum)
+                else if (propertyType.IsEnum)
                 {
                     object ev;
                     try
                     {
                         // Enum.Parse is case-sensitive here and also accepts numeric text. Any
                         // failure, including a null value, becomes a ConfigurationException.
-                        ev = Enum.Parse(ft, value);
+                        ev = Enum.Parse(propertyType, value);
                     }
                     catch (Exception)
                     {
                         throw new ConfigurationException(
-                            $"Configuration value {configName} is invalid. Expecting an enum ({ft}), found: {value}");
+                            $"Configuration value {configName} is invalid. Expecting an enum ({propertyType}), found: {value}");
                     }
 
                     prop.SetValue(instance, ev);
                 }
-                else if (ft == typeof(Uri))
+                else if (propertyType == typeof(Uri))
                 {
                     // Only an empty value maps to null. A missing key reaches the Uri constructor
                     // as null, and so does a relative or malformed value.
@@ -79,26 +78,26 @@ namespace SeldaNix.Helpers.configuration
                         prop.SetValue(instance, uv);
                     }
                 }
-                else if (ft == typeof(Guid))
+                else if (propertyType == typeof(Guid))
                 {
                     // An unparsable or missing Guid quietly becomes Guid.Empty instead of failing.
                     prop.SetValue(instance, Guid.TryParse(value, out var gv) ? gv : Guid.Empty);
                 }
-                else if (ft == typeof(ProxyInfo))
+                else if (propertyType == typeof(ProxyInfo))
                 {
-                    var mInstance = new ProxyInfo();
+                    var proxyInfo = new ProxyInfo();
 
                     // The prefix for the nested type is the fixed text "ProxyInfo", not the outer
                     // prefix, so its keys look like "ProxyInfoUri".
-                    LoadValues(typeof(ProxyInfo), mInstance, "ProxyInfo");
+                    LoadValues(typeof(ProxyInfo), proxyInfo, "ProxyInfo");
 
-                    prop.SetValue(instance, mInstance);
+                    prop.SetValue(instance, proxyInfo);
                 }
                 else
                 {
                     // Any new property type needs its own branch here before it can be added to
                     // Config.
-                    throw new ConfigurationException($"Field {name} is an unsupported type: {ft}");
+                    throw new ConfigurationException($"Field {name} is an unsupported type: {propertyType}");
                 }
             }
         }
