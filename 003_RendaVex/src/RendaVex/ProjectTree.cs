@@ -430,7 +430,7 @@ namespace RendaVex
 
             var _treeviewbuilder = new TreeBuilder(officeService);
             _treeviewbuilder.CreateMatterTypeFolders(this, mattersImageIndex);
-            _treeviewbuilder.CreateEntityTypeFolders(this, mattersImageIndex);
+            _treeviewbuilder.CreateEntityTypeFolders(this, entitiesImageIndex);
             Refresh();
         }
 
