@@ -428,9 +428,9 @@ namespace RendaVex
             Nodes.Clear();
 
 
-            var _treeviewbuilder = new TreeBuilder(officeService);
-            _treeviewbuilder.CreateMatterTypeFolders(this, mattersImageIndex);
-            _treeviewbuilder.CreateEntityTypeFolders(this, entitiesImageIndex);
+            var treeBuilder = new TreeBuilder(officeService);
+            treeBuilder.CreateMatterTypeFolders(this, mattersImageIndex);
+            treeBuilder.CreateEntityTypeFolders(this, entitiesImageIndex);
             Refresh();
         }
 
