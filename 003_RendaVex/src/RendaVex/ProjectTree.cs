@@ -327,23 +327,23 @@ namespace RendaVex
             // Drags from inside the add-in carry a List<FileObject> under a format whose name
             // contains the generic list type, and those are moves. Shell drops arrive as FileDrop
             // and are uploads.
-            var foundType = e.Data.GetFormats().FirstOrDefault(f => f.Contains("System.Collections.Generic.List"));
-            if (!string.IsNullOrWhiteSpace(foundType))
+            var listFormat = e.Data.GetFormats().FirstOrDefault(f => f.Contains("System.Collections.Generic.List"));
+            if (!string.IsNullOrWhiteSpace(listFormat))
             {
-                var formats = e.Data.GetData(foundType);
+                var draggedFiles = e.Data.GetData(listFormat);
 
                 var documents = new List<FileObject>();
 
 
 
-                if (formats is List<FileObject>)
+                if (draggedFiles is List<FileObject>)
                 {
                     bool foundError = false;
-                    foreach (var format in formats as List<FileObject>)
+                    foreach (var file in draggedFiles as List<FileObject>)
                     {
                         try
                         {
-                            documents.Add(format);
+                            documents.Add(file);
                         }
                         catch
                         {
