@@ -38,7 +38,7 @@ namespace RendaVex
         public static List<string> expanded = new List<string>();
         private CacheManager cacheManager;
         private dynamic formGeneral;
-        private frmProjects formWord;
+        private frmProjects projectsForm;
         private DocumentList documentListView;
         private string searchText;
         public TreeNode hoveredNode;
@@ -279,7 +279,7 @@ namespace RendaVex
             // form passed in.
             if (!(AddinModule.CurrentInstance.tvProject.cacheManager == null))
             {
-                this.formWord = AddinModule.CurrentInstance.frmProjects;
+                this.projectsForm = AddinModule.CurrentInstance.frmProjects;
                 this.formGeneral = AddinModule.CurrentInstance.frmProjects;
                 this.cacheManager = AddinModule.CurrentInstance.tvProject.cacheManager;
                 this.documentListView = AddinModule.CurrentInstance.tvProject.documentListView;
@@ -287,7 +287,7 @@ namespace RendaVex
             }
             else
             {
-                this.formWord = form;
+                this.projectsForm = form;
                 this.formGeneral = form;
                 this.cacheManager = form.cacheManager;
                 this.documentListView = form.documentListView;
@@ -356,13 +356,13 @@ namespace RendaVex
                     {
                         MessageBox.Show("One or more of the selected documents no longer exists. The folder will be refreshed. Please select from the updated list.");
                         e.Effect = DragDropEffects.None;
-                        formWord.loadDocuments(SelectedNode);
+                        projectsForm.loadDocuments(SelectedNode);
                     }
                     else
                     {
                         // The mover receives loadDocuments and the node, and doLoad then skips the
                         // second document load at the end.
-                        new DocumentMover().moveDocuments(officeService, documents, targetFolder, false, formWord.loadDocuments, node, true);
+                        new DocumentMover().moveDocuments(officeService, documents, targetFolder, false, projectsForm.loadDocuments, node, true);
                         e.Effect = DragDropEffects.None;
                         doLoad = true;
                     }
@@ -391,9 +391,9 @@ namespace RendaVex
             // the folder as it is after the drop.
             SelectedNode = node;
             SelectedNode.Nodes.Clear();
-            formWord.loadFolders(node);
+            projectsForm.loadFolders(node);
             if (doLoad == false)
-                formWord.loadDocuments(node);
+                projectsForm.loadDocuments(node);
             hoveredNode = null;
         }
 
