@@ -724,27 +724,27 @@ namespace RendaVex
 
         private void pasteStripMenuItem_Click(object sender, EventArgs e)
         {
-            var source = tvProject.SelectedNode;
-            FolderObject source_folder = null;
+            var target = tvProject.SelectedNode;
+            FolderObject targetFolder = null;
 
-            if (source.Tag is Matter)
+            if (target.Tag is Matter)
             {
-                source_folder = officeService.GetFolder(((Matter)source.Tag).FolderId);
+                targetFolder = officeService.GetFolder(((Matter)target.Tag).FolderId);
             }
-            else if (source.Tag is Entity)
+            else if (target.Tag is Entity)
             {
-                source_folder = officeService.GetFolder(((Entity)source.Tag).FolderId);
+                targetFolder = officeService.GetFolder(((Entity)target.Tag).FolderId);
             }
-            else if (source.Tag is FolderObject)
+            else if (target.Tag is FolderObject)
             {
-                source_folder = (FolderObject)source.Tag;
+                targetFolder = (FolderObject)target.Tag;
             }
 
             // The paste target is the folder of the selected node, taken from a Matter's or
             // Entity's FolderId or from a FolderObject itself. copiedFiles is not cleared, so it
             // can be pasted again.
-            new DocumentMover().moveDocuments(officeService, copiedFiles, source_folder, cutAction,
-                loadDocuments, source);
+            new DocumentMover().moveDocuments(officeService, copiedFiles, targetFolder, cutAction,
+                loadDocuments, target);
         }
 
         private void cutStripMenuItem_Click(object send, EventArgs e)
