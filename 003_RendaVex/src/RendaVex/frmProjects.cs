@@ -653,8 +653,8 @@ namespace RendaVex
                 }
                 else if (node.Tag is Entity)
                 {
-                    var matter = (Entity)node.Tag;
-                    editor.projectField.Text = matter.Name;
+                    var entity = (Entity)node.Tag;
+                    editor.projectField.Text = entity.Name;
                 }
 
                 editor.typeField.Text = doc.ContentType;
