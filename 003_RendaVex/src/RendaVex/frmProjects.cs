@@ -916,7 +916,7 @@ namespace RendaVex
 
         private void cmsDocumentListview_Opening(object sender, CancelEventArgs e)
         {
-            var userSettings = officeService.GetSettings();
+            var serverSettings = officeService.GetSettings();
             // mouseLocation is recorded in screen coordinates, and only when this menu opens. The
             // edit, version and save handlers test it to find which control the menu was opened
             // over.
@@ -934,7 +934,7 @@ namespace RendaVex
                 saveStripMenuItem.Enabled = true;
                 // Delete and Cut are shown only when the server settings enable them. Save depends
                 // only on having something selected.
-                if (Convert.ToBoolean(userSettings.DocumentDeleteEnabled))
+                if (Convert.ToBoolean(serverSettings.DocumentDeleteEnabled))
                 {
                     deleteStripMenuItem.Visible = true;
                     deleteStripMenuItem.Enabled = true;
@@ -945,7 +945,7 @@ namespace RendaVex
                     deleteStripMenuItem.Visible = false;
                 }
 
-                if (Convert.ToBoolean(userSettings.DocumentCutEnabled.Value))
+                if (Convert.ToBoolean(serverSettings.DocumentCutEnabled.Value))
                 {
                     cutStripMenuItem.Enabled = true;
                     cutStripMenuItem.Visible = true;
@@ -963,7 +963,7 @@ namespace RendaVex
             {
                 editDocumentMetadataToolStripMenuItem.Enabled = true;
                 viewDocumentVersionHistoryToolStripMenuItem.Enabled = true;
-                if (Convert.ToBoolean(userSettings.VersionsEnabled))
+                if (Convert.ToBoolean(serverSettings.VersionsEnabled))
                 {
                     viewDocumentVersionHistoryToolStripMenuItem.Visible = true;
                 }
@@ -1340,7 +1340,7 @@ namespace RendaVex
             , bool canCancel = false)
         {
             var man = new DocumentManager(officeService);
-            Galsator.Common.Rest.Model.Settings userSettings = officeService.GetSettings();
+            Galsator.Common.Rest.Model.Settings serverSettings = officeService.GetSettings();
             var result = new StringCollection();
             var custom = false;
             var dirty = false;
@@ -1477,8 +1477,8 @@ namespace RendaVex
             if (dirty)
             {
                 Global.ShowWarning("One or more of the selected documents is no longer present in " +
-                                   "the " + (userSettings.SystemName ?? "System") + " database. " +
-                                   "Please refresh your " + (userSettings.SystemName ?? "System") + " view.");
+                                   "the " + (serverSettings.SystemName ?? "System") + " database. " +
+                                   "Please refresh your " + (serverSettings.SystemName ?? "System") + " view.");
                 loadDocuments(tvProject.SelectedNode);
             }
 
