@@ -98,7 +98,7 @@ namespace RendaVex
         private TreeNode previous;
         private TreeBuilder treeBuilder;
         private IOfficeService officeService;
-        private int vcCounter;
+        private int sizeChangeCount;
         public string currentProjectID = String.Empty;
         private string ext = string.Empty;
         /// <summary>
@@ -582,9 +582,9 @@ namespace RendaVex
         {
             // The first size change is ignored. paneWidth only follows later resizes: a width of
             // 300 gives 306.
-            if (vcCounter == 0)
+            if (sizeChangeCount == 0)
             {
-                vcCounter++;
+                sizeChangeCount++;
                 return;
             }
 
