@@ -413,7 +413,7 @@ namespace RendaVex
         private void tvProject_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
         {
             var pageResult = false;
-            var pageParentId = string.Empty;
+            var pagedListType = string.Empty;
             if (e.Node.Text.ToLower() == "next" || e.Node.Text.ToLower() == "previous")
             {
                 // Paging nodes are found only by their text, "next" or "previous", in any case.
@@ -422,17 +422,17 @@ namespace RendaVex
                 currentPage = e.Node.Text.ToLower() == "next" ? currentPage + 1 : currentPage - 1;
                 // The node's Tag string, "matters" or "entities", picks which list is rebuilt. The
                 // list is rebuilt under the paging node's parent filter.
-                pageParentId = e.Node.Tag.ToString();
+                pagedListType = e.Node.Tag.ToString();
                 pageResult = true;
             }
 
             if (pageResult)
             {
-                if (pageParentId == "matters")
+                if (pagedListType == "matters")
                 {
                     treeBuilder.CreateMatterNodes(e.Node.Parent, pageSize, currentPage, folderImageIndex);
                 }
-                else if (pageParentId == "entities")
+                else if (pagedListType == "entities")
                 {
                     treeBuilder.CreateEntityNodes(e.Node.Parent, pageSize, currentPage, folderImageIndex);
                 }
