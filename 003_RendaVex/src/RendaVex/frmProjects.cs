@@ -1493,24 +1493,24 @@ namespace RendaVex
         /// </summary>
         public string appendFileName(string fileName)
         {
-            var directoryChecker = new FileInfo(fileName);
-            var dupeValid = 1;
-            var previousFile = false;
+            var candidateFile = new FileInfo(fileName);
+            var copyNumber = 1;
+            var numberInserted = false;
             var fileNameDotIndex = fileName.LastIndexOf('.');
-            while (directoryChecker.Exists)
+            while (candidateFile.Exists)
             {
-                if (!previousFile)
+                if (!numberInserted)
                 {
                     if (fileNameDotIndex != -1)
                     {
-                        fileName = fileName.Insert(fileNameDotIndex, "(" + dupeValid + ")");
-                        previousFile = true;
+                        fileName = fileName.Insert(fileNameDotIndex, "(" + copyNumber + ")");
+                        numberInserted = true;
                     }
                     else
                     {
                         fileNameDotIndex = fileName.Length;
-                        fileName = fileName + "(" + dupeValid + ")";
-                        previousFile = true;
+                        fileName = fileName + "(" + copyNumber + ")";
+                        numberInserted = true;
                     }
                 }
                 else
@@ -1519,12 +1519,12 @@ namespace RendaVex
                     // same index before "(n)" goes in. So "a(1).pdf" becomes "a(2).pdf", not
                     // "a(1)(2).pdf". The removed length grows with the digits, so "(9)" is 3
                     // characters and "(10)" is 4.
-                    fileName = fileName.Remove(fileNameDotIndex, ("(" + (dupeValid - 1) + ")").Length);
-                    fileName = fileName.Insert(fileNameDotIndex, "(" + dupeValid + ")");
+                    fileName = fileName.Remove(fileNameDotIndex, ("(" + (copyNumber - 1) + ")").Length);
+                    fileName = fileName.Insert(fileNameDotIndex, "(" + copyNumber + ")");
                 }
 
-                dupeValid++;
-                directoryChecker = new FileInfo(fileName);
+                copyNumber++;
+                candidateFile = new FileInfo(fileName);
             }
 
             return fileName;
