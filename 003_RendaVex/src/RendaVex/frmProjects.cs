@@ -1306,7 +1306,7 @@ namespace RendaVex
                     //Fill out FileObject using info in ResultListView
                     var file = (FileObject)item.Tag;
 
-                    var outputPath = Global.WorkingPath + "Session Documents\\" + file.Name;
+                    var outputPath = Global.SessionDocumentsPath + file.Name;
                     // Paths of 260 characters or more are cut to 259, keeping the extension. With
                     // ".docx", the first 254 characters are kept plus ".docx". The shortened name
                     // is written back into the FileObject, which is the list item's Tag, so the
@@ -1355,10 +1355,10 @@ namespace RendaVex
 
             if (directory == null)
             {
-                directory = Global.WorkingPath + @"Session Documents\";
-                if (!Directory.Exists(Global.WorkingPath + @"Session Documents\"))
+                directory = Global.SessionDocumentsPath;
+                if (!Directory.Exists(Global.SessionDocumentsPath))
                 {
-                    Directory.CreateDirectory(Global.WorkingPath + @"Session Documents\");
+                    Directory.CreateDirectory(Global.SessionDocumentsPath);
                 }
 
                 custom = false;
