@@ -1143,7 +1143,7 @@ namespace RendaVex
                 {
                     frmTransferProgress transferProgress = new frmTransferProgress("Deleting Document(s)...",
                         FormStartPosition.CenterScreen, 100 / documents.Count);
-                    var man = new DocumentManager(officeService);
+                    var documentManager = new DocumentManager(officeService);
                     Cursor.Current = Cursors.WaitCursor;
 
                     foreach (var d in documents)
@@ -1153,7 +1153,7 @@ namespace RendaVex
                         // friendlier reason.
                         try
                         {
-                            man.remove(d);
+                            documentManager.remove(d);
                         }
                         catch (Exception ex)
                         {
@@ -1339,7 +1339,6 @@ namespace RendaVex
         private StringCollection downloadDocumentsToFolder(List<FileObject> documents, string directory = null
             , bool canCancel = false)
         {
-            var man = new DocumentManager(officeService);
             Galsator.Common.Rest.Model.Settings serverSettings = officeService.GetSettings();
             var result = new StringCollection();
             var custom = false;
