@@ -271,8 +271,8 @@ namespace RendaVex
 
                     else if (selectedNode.Tag is FolderObject)
                     {
-                        FolderObject folderL2 = (FolderObject)selectedNode.Tag;
-                        treeBuilder.CreateChildFolderNodes(selectedNode, folderL2, folderImageIndex);
+                        FolderObject folder = (FolderObject)selectedNode.Tag;
+                        treeBuilder.CreateChildFolderNodes(selectedNode, folder, folderImageIndex);
                     }
 
                     else if (selectedNode.Name.Equals("EntitiesParent"))
@@ -747,7 +747,7 @@ namespace RendaVex
                 loadDocuments, target);
         }
 
-        private void cutStripMenuItem_Click(object send, EventArgs e)
+        private void cutStripMenuItem_Click(object sender, EventArgs e)
         {
             cutCopyItems(true);
         }
