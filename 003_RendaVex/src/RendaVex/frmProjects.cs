@@ -455,11 +455,11 @@ namespace RendaVex
                     //Validation to ensure that the menu is from the box
                     if (rect.Contains(mouseLocation))
                     {
-                        var frmVersion = new frmVersions((FileObject)selectedItemCollection[0].Tag,
+                        var versionsForm = new frmVersions((FileObject)selectedItemCollection[0].Tag,
                             documentListView.Columns, loadDocuments, tvProject.SelectedNode,
                             officeService);
-                        frmVersion.StartPosition = FormStartPosition.CenterScreen;
-                        frmVersion.Show();
+                        versionsForm.StartPosition = FormStartPosition.CenterScreen;
+                        versionsForm.Show();
                         return;
                     }
                 }
@@ -475,10 +475,10 @@ namespace RendaVex
                 //Validation to ensure that the menu is from the box
                 if (rect.Contains(mouseLocation))
                 {
-                    var frmVersion = new frmVersions((FileObject)tvProject.SelectedNode.Tag,
+                    var versionsForm = new frmVersions((FileObject)tvProject.SelectedNode.Tag,
                         documentListView.Columns, loadDocuments, tvProject.SelectedNode, officeService);
-                    frmVersion.StartPosition = FormStartPosition.CenterScreen;
-                    frmVersion.Show();
+                    versionsForm.StartPosition = FormStartPosition.CenterScreen;
+                    versionsForm.Show();
                     return;
                 }
             }
@@ -1581,8 +1581,8 @@ namespace RendaVex
 
         private void CbSearch_Click(object sender, EventArgs e)
         {
-            var frmSearch = new frmSearch(officeService, false, refresh);
-            frmSearch.ShowDialog();
+            var searchForm = new frmSearch(officeService, false, refresh);
+            searchForm.ShowDialog();
         }
 
         //Sets the strings within an LVSI list to match with the ListView Columns in position and descriptor name
