@@ -294,7 +294,7 @@ namespace RendaVex
                         }
                         else
                         {
-                            log.Debug($"Entity filters does not contain any data");
+                            log.Debug("Entity filters does not contain any data");
                         }
                     }
                 }
@@ -766,7 +766,7 @@ namespace RendaVex
                     info.Item.Selected = true;
                 }
 
-                cmsDocumentListview.Show(new Point(Control.MousePosition.X, Control.MousePosition.Y));
+                cmsDocumentListview.Show(Control.MousePosition);
             }
         }
 
@@ -1564,7 +1564,7 @@ namespace RendaVex
             {
                 Process.Start(Global.getAssemblyPath() + Global.HELP_FILE_LOCATION);
             }
-            catch (System.ComponentModel.Win32Exception ex)
+            catch (Win32Exception ex)
             {
                 // Only a file-not-found error from opening the help file is shown. Other Win32
                 // errors are ignored.
@@ -1614,13 +1614,13 @@ namespace RendaVex
 
         private void removeFolder(TreeNode node)
         {
-            if (node.Tag is Galsator.Common.Rest.Model.Matter)
+            if (node.Tag is Matter)
             {
                 var builder = new TreeBuilder(officeService);
                 var matter = builder.findMatter(node);
                 // The node's parent must be the Filter node, because its Id is passed to the
                 // server with the matter. After removal the whole tree is reloaded.
-                var filter = (Galsator.Common.Rest.Model.Filter)node.Parent.Tag;
+                var filter = (Filter)node.Parent.Tag;
 
                 officeService.removeMatter(matter.TypeId, filter.Id, matter.Id);
 
@@ -1628,11 +1628,11 @@ namespace RendaVex
 
                 refresh();
             }
-            else if (node.Tag is Galsator.Common.Rest.Model.Entity)
+            else if (node.Tag is Entity)
             {
                 var builder = new TreeBuilder(officeService);
                 var entity = builder.findEntity(node);
-                var filter = (Galsator.Common.Rest.Model.Filter)node.Parent.Tag;
+                var filter = (Filter)node.Parent.Tag;
 
                 officeService.removeEntity(filter.Id, entity.Id);
 
