@@ -872,11 +872,9 @@ namespace RendaVex
                     var filteredDocs = from d in docs
                                        where Integration.isApplicableExtension(Path.GetExtension(d.Name))
                                        select d;
-                    var ids = filteredDocs.ToList();
-                    foreach (var id in ids)
+                    foreach (var doc in filteredDocs.ToList())
                     {
-                        var documentId = id.Id;
-                        Version.getVersionStatus(officeService, documentId, true);
+                        Version.getVersionStatus(officeService, doc.Id, true);
                     }
                 }
             }
@@ -1138,8 +1136,7 @@ namespace RendaVex
                     optionTxt = "Are you sure you wish to delete the selected item?";
                 }
 
-                var result = MessageBox.Show(optionTxt, "Confirm Deletion", MessageBoxButtons.YesNo);
-                if (result == DialogResult.Yes)
+                if (MessageBox.Show(optionTxt, "Confirm Deletion", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     frmTransferProgress transferProgress = new frmTransferProgress("Deleting Document(s)...",
                         FormStartPosition.CenterScreen, 100 / documents.Count);
