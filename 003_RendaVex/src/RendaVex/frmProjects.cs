@@ -1339,7 +1339,7 @@ namespace RendaVex
             Galsator.Common.Rest.Model.Settings serverSettings = officeService.GetSettings();
             var result = new StringCollection();
             var custom = false;
-            var dirty = false;
+            var documentMissing = false;
             frmTransferProgress transferProgress = null;
             if (documents.Count > 0)
             {
@@ -1373,16 +1373,16 @@ namespace RendaVex
                     // before it is joined to the directory. Invalid path characters are removed
                     // again from the full path below.
                     var invalids = new string(Path.GetInvalidFileNameChars());
-                    var invalidsRemoved =
+                    var invalidCharPattern =
                         new Regex(string.Format("[{0}]", Regex.Escape(invalids)));
-                    filteredName = invalidsRemoved.Replace(filteredName, "");
+                    filteredName = invalidCharPattern.Replace(filteredName, "");
 
                     transferProgress.update(doc.Name);
                     var outputPath = directory + filteredName;
                     //removing all invalid characters again after appning the directory destination
                     invalids = new string(Path.GetInvalidPathChars());
-                    invalidsRemoved = new Regex(string.Format("[{0}]", Regex.Escape(invalids)));
-                    outputPath = invalidsRemoved.Replace(outputPath, "");
+                    invalidCharPattern = new Regex(string.Format("[{0}]", Regex.Escape(invalids)));
+                    outputPath = invalidCharPattern.Replace(outputPath, "");
 
                     var fileExt = Path.GetExtension(outputPath);
                     var lengthExt = fileExt.Length;
@@ -1434,7 +1434,7 @@ namespace RendaVex
 
                             else
                             {
-                                dirty = true;
+                                documentMissing = true;
                             }
                         }
                     }
@@ -1461,7 +1461,7 @@ namespace RendaVex
                 {
                     // A null entry comes from a file that has disappeared. It sets the same
                     // warning as missing content.
-                    dirty = true;
+                    documentMissing = true;
                 }
             }
 
@@ -1470,7 +1470,7 @@ namespace RendaVex
                 transferProgress.close();
             }
 
-            if (dirty)
+            if (documentMissing)
             {
                 Global.ShowWarning("One or more of the selected documents is no longer present in " +
                                    "the " + (serverSettings.SystemName ?? "System") + " database. " +
