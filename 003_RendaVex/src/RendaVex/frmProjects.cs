@@ -1245,12 +1245,10 @@ namespace RendaVex
                 {
                     foreach (ListViewItem item in documentListView.SelectedItems)
                     {
-                        var tag = (FileObject)item.Tag;
-                        var id = tag.Id;
                         // Selected items are fetched again without content. Items no longer on the
                         // server are dropped, which makes downloadedCount smaller than
                         // selectedCount and shows the warning below.
-                        var doc = officeService.GetFile(id, false);
+                        var doc = officeService.GetFile(((FileObject)item.Tag).Id, false);
                         if (doc != null)
                         {
                             documents.Add(doc);
