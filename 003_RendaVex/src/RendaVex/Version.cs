@@ -30,7 +30,7 @@ namespace RendaVex
             foreach (var document in documents)
             {
                 Status status;
-                string name = document.Id;
+                string id = document.Id;
                 // A document with no CheckedOut value counts as Versioned, one the current user
                 // holds as CheckedOut, and any other is recorded as CheckedOutByOther.
                 if (document == null)
@@ -45,10 +45,10 @@ namespace RendaVex
                     status = Status.CheckedOutByOther;
 
                 
-                if (statusCache.ContainsKey(name))
-                    statusCache[name] = status;
+                if (statusCache.ContainsKey(id))
+                    statusCache[id] = status;
                 else
-                    statusCache.Add(name, status);
+                    statusCache.Add(id, status);
                 
             }
         }
