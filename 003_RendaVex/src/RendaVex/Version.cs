@@ -122,17 +122,17 @@ namespace RendaVex
             Settings settings = null;
             if (file != null)
             {
-                string relativeFilePath = Global.SessionDocumentsPath + file.Id + "\\";
+                string documentFolder = Global.SessionDocumentsPath + file.Id + "\\";
                 try
                 {
                     settings = officeService.GetSettings();
                     // Rejects Ids that would resolve outside the session folder, such as ones
                     // containing "..\".
-                    if (!isInsideFolder(Global.SessionDocumentsPath, relativeFilePath))
+                    if (!isInsideFolder(Global.SessionDocumentsPath, documentFolder))
                         throw new IOException("Invalid document folder: " + file.Id);
-                    Directory.CreateDirectory(relativeFilePath);
+                    Directory.CreateDirectory(documentFolder);
 
-                    string filePath = relativeFilePath;
+                    string filePath = documentFolder;
                     // GetFileName drops any directory part of the stored name. A name that is
                     // blank apart from its extension, such as ".docx", becomes
                     // "UntitledDocument.docx".
@@ -157,7 +157,7 @@ namespace RendaVex
                         filePath = filePath.Substring(0, 199 - extLength) + ext;
                     }
 
-                    if (!isInsideFolder(relativeFilePath, filePath))
+                    if (!isInsideFolder(documentFolder, filePath))
                         throw new IOException("Invalid document name: " + file.Name);
 
                     Integration.closeIfOpen(filePath);
