@@ -229,12 +229,12 @@ namespace RendaVex
 
         public static string checkForMatchingFilename(IOfficeService officeService, string fullName)
         {
-            var fileInfo = new System.IO.FileInfo(fullName);
-            var fileInfoCheckedOutDocs = getCheckedOutDocuments(officeService).Where(d => d.Name.Equals(fileInfo.Name)).ToList();
+            var fileInfo = new FileInfo(fullName);
+            var matchingDocuments = getCheckedOutDocuments(officeService).Where(d => d.Name.Equals(fileInfo.Name)).ToList();
             // Only a single exact, case-sensitive name match returns an Id. No match or several
             // matches give null.
-            if (fileInfoCheckedOutDocs.Count == 1)
-                return (fileInfoCheckedOutDocs[0].Id);
+            if (matchingDocuments.Count == 1)
+                return matchingDocuments[0].Id;
             
             return null;
         }
