@@ -109,8 +109,7 @@ namespace RendaVex
 
         public static string retrieveDocument(IOfficeService officeService, string fileId)
         {
-            FileObject document = officeService.GetFile(fileId, true);
-            return retrieveDocument(officeService, document);
+            return retrieveDocument(officeService, officeService.GetFile(fileId, true));
         }
         public static string retrieveDocument(IOfficeService officeService, FileObject file)
         {
@@ -211,8 +210,7 @@ namespace RendaVex
                 try
                 {
 
-                    var d = new DirectoryInfo(directory);
-                    if (getVersionStatus(officeService, d.Name) != Status.CheckedOut)
+                    if (getVersionStatus(officeService, new DirectoryInfo(directory).Name) != Status.CheckedOut)
                         Directory.Delete(directory, true);
                 }
                 catch
