@@ -218,12 +218,12 @@ namespace RendaVex
 
         public static bool isApplicableExtension(string fileExtension)
         {
-            List<string> allowedExtions;
+            List<string> allowedExtensions;
             // An unknown host has no entry, so every extension is rejected.
-            extensionMap.TryGetValue(AddinModule.CurrentInstance.HostType, out allowedExtions);
+            extensionMap.TryGetValue(AddinModule.CurrentInstance.HostType, out allowedExtensions);
             // Comparison is case-sensitive and needs the leading dot: ".docx" matches, ".DOCX"
             // does not.
-            return (allowedExtions != null && allowedExtions.Contains(fileExtension));
+            return (allowedExtensions != null && allowedExtensions.Contains(fileExtension));
         }
 
         public static void openFile(string filePath, bool readOnly = true)
@@ -385,9 +385,9 @@ namespace RendaVex
                 case ObroVik.MSO.ADXOfficeHostApp.ohaPowerPoint:
                     // PowerPoint is searched by window; only the first window showing the
                     // presentation is closed.
-                    DocumentWindow presentation = ApplicationPpt().Windows.OfType<DocumentWindow>().FirstOrDefault(w => w.Presentation.FullName == path);
-                    if (presentation != null)
-                        presentation.Close();
+                    DocumentWindow window = ApplicationPpt().Windows.OfType<DocumentWindow>().FirstOrDefault(w => w.Presentation.FullName == path);
+                    if (window != null)
+                        window.Close();
                     break;
 
                 default:
@@ -418,10 +418,10 @@ namespace RendaVex
                     break;
 
                 case ObroVik.MSO.ADXOfficeHostApp.ohaPowerPoint:
-                    DocumentWindow presentation = ApplicationPpt().Windows.OfType<DocumentWindow>().FirstOrDefault(d => d.Presentation.FullName == path);
-                    if (presentation != null)
+                    DocumentWindow window = ApplicationPpt().Windows.OfType<DocumentWindow>().FirstOrDefault(w => w.Presentation.FullName == path);
+                    if (window != null)
                     {
-                        presentation.Activate();
+                        window.Activate();
                         return true;
                     }
                     break;
