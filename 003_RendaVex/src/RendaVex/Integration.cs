@@ -235,15 +235,15 @@ namespace RendaVex
                 {
                     switch (AddinModule.CurrentInstance.HostType)
                     {
-                        case ObroVik.MSO.ADXOfficeHostApp.ohaWord:
+                        case ADXOfficeHostApp.ohaWord:
                             ApplicationWord().Documents.Open(filePath, ReadOnly: readOnly);
                             break;
 
-                        case ObroVik.MSO.ADXOfficeHostApp.ohaExcel:
+                        case ADXOfficeHostApp.ohaExcel:
                             ApplicationExcel().Workbooks.Open(filePath, ReadOnly: readOnly);
                             break;
 
-                        case ObroVik.MSO.ADXOfficeHostApp.ohaPowerPoint:
+                        case ADXOfficeHostApp.ohaPowerPoint:
                             // Arguments are ReadOnly, Untitled false and WithWindow true.
                             ApplicationPpt().Presentations.Open(filePath, readOnly ? Microsoft.Office.Core.MsoTriState.msoTrue : Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue);
                             break;
@@ -265,13 +265,13 @@ namespace RendaVex
             {
                 switch (AddinModule.CurrentInstance.HostType)
                 {
-                    case ObroVik.MSO.ADXOfficeHostApp.ohaWord:
+                    case ADXOfficeHostApp.ohaWord:
                         return ApplicationWord().ActiveDocument.FullName;
 
-                    case ObroVik.MSO.ADXOfficeHostApp.ohaExcel:
+                    case ADXOfficeHostApp.ohaExcel:
                         return ApplicationExcel().ActiveWorkbook.FullName;
 
-                    case ObroVik.MSO.ADXOfficeHostApp.ohaPowerPoint:
+                    case ADXOfficeHostApp.ohaPowerPoint:
                         return ApplicationPpt().ActivePresentation.FullName;
 
                     default:
@@ -322,15 +322,15 @@ namespace RendaVex
         {
             switch (AddinModule.CurrentInstance.HostType)
             {
-                case ObroVik.MSO.ADXOfficeHostApp.ohaWord:
+                case ADXOfficeHostApp.ohaWord:
                     ApplicationWord().ActiveDocument.Save();
                     break;
 
-                case ObroVik.MSO.ADXOfficeHostApp.ohaExcel:
+                case ADXOfficeHostApp.ohaExcel:
                     ApplicationExcel().ActiveWorkbook.Save();
                     break;
 
-                case ObroVik.MSO.ADXOfficeHostApp.ohaPowerPoint:
+                case ADXOfficeHostApp.ohaPowerPoint:
                     ApplicationPpt().ActivePresentation.Save();
                     break;
 
@@ -343,19 +343,19 @@ namespace RendaVex
         {
             switch (AddinModule.CurrentInstance.HostType)
             {
-                case ObroVik.MSO.ADXOfficeHostApp.ohaWord:
+                case ADXOfficeHostApp.ohaWord:
                     // Marking the document saved stops Close from prompting, so unsaved changes
                     // are discarded.
                     ApplicationWord().ActiveDocument.Saved = true;
                     ApplicationWord().ActiveDocument.Close();
                     break;
 
-                case ObroVik.MSO.ADXOfficeHostApp.ohaExcel:
+                case ADXOfficeHostApp.ohaExcel:
                     ApplicationExcel().ActiveWorkbook.Saved = true;
                     ApplicationExcel().ActiveWorkbook.Close();
                     break;
 
-                case ObroVik.MSO.ADXOfficeHostApp.ohaPowerPoint:
+                case ADXOfficeHostApp.ohaPowerPoint:
                     ApplicationPpt().ActivePresentation.Saved = Microsoft.Office.Core.MsoTriState.msoTrue;
                     ApplicationPpt().ActivePresentation.Close();
                     break;
@@ -369,20 +369,20 @@ namespace RendaVex
         {
             switch (AddinModule.CurrentInstance.HostType)
             {
-                case ObroVik.MSO.ADXOfficeHostApp.ohaWord:
+                case ADXOfficeHostApp.ohaWord:
                     // FullName must match path exactly, case included.
                     Document document = ApplicationWord().Documents.OfType<Document>().FirstOrDefault(d => d.FullName == path);
                     if (document != null)
                         document.Close();
                     break;
 
-                case ObroVik.MSO.ADXOfficeHostApp.ohaExcel:
+                case ADXOfficeHostApp.ohaExcel:
                     Workbook workbook = ApplicationExcel().Workbooks.OfType<Workbook>().FirstOrDefault(w => w.FullName == path);
                     if (workbook != null)
                         workbook.Close();
                     break;
 
-                case ObroVik.MSO.ADXOfficeHostApp.ohaPowerPoint:
+                case ADXOfficeHostApp.ohaPowerPoint:
                     // PowerPoint is searched by window; only the first window showing the
                     // presentation is closed.
                     DocumentWindow window = ApplicationPpt().Windows.OfType<DocumentWindow>().FirstOrDefault(w => w.Presentation.FullName == path);
@@ -399,7 +399,7 @@ namespace RendaVex
         {
             switch (AddinModule.CurrentInstance.HostType)
             {
-                case ObroVik.MSO.ADXOfficeHostApp.ohaWord:
+                case ADXOfficeHostApp.ohaWord:
                     Document document = ApplicationWord().Documents.OfType<Document>().FirstOrDefault(d => d.FullName == path);
                     if (document != null)
                     {
@@ -408,7 +408,7 @@ namespace RendaVex
                     }
                     break;
 
-                case ObroVik.MSO.ADXOfficeHostApp.ohaExcel:
+                case ADXOfficeHostApp.ohaExcel:
                     Workbook workbook = ApplicationExcel().Workbooks.OfType<Workbook>().FirstOrDefault(w => w.FullName == path);
                     if (workbook != null)
                     {
@@ -417,7 +417,7 @@ namespace RendaVex
                     }
                     break;
 
-                case ObroVik.MSO.ADXOfficeHostApp.ohaPowerPoint:
+                case ADXOfficeHostApp.ohaPowerPoint:
                     DocumentWindow window = ApplicationPpt().Windows.OfType<DocumentWindow>().FirstOrDefault(w => w.Presentation.FullName == path);
                     if (window != null)
                     {
@@ -442,11 +442,11 @@ namespace RendaVex
         /// The extensions each host may open; each includes the leading dot, as Path.GetExtension
         /// returns it.
         /// </summary>
-        private static Dictionary<ObroVik.MSO.ADXOfficeHostApp, List<string>> extensionMap = new Dictionary<ObroVik.MSO.ADXOfficeHostApp, List<string>>
+        private static Dictionary<ADXOfficeHostApp, List<string>> extensionMap = new Dictionary<ADXOfficeHostApp, List<string>>
         {
-            { ObroVik.MSO.ADXOfficeHostApp.ohaWord, new List<string> { ".doc", ".docx", ".rtf" } },
-            { ObroVik.MSO.ADXOfficeHostApp.ohaExcel, new List<string> { ".xls", ".xlsx", ".csv" } },
-            { ObroVik.MSO.ADXOfficeHostApp.ohaPowerPoint, new List<string> { ".ppt", ".pptx" } }
+            { ADXOfficeHostApp.ohaWord, new List<string> { ".doc", ".docx", ".rtf" } },
+            { ADXOfficeHostApp.ohaExcel, new List<string> { ".xls", ".xlsx", ".csv" } },
+            { ADXOfficeHostApp.ohaPowerPoint, new List<string> { ".ppt", ".pptx" } }
         };
 
         /// <summary>
