@@ -8,7 +8,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Office.Core;
-using RendaVex;
 
 namespace RendaVex
 {
@@ -26,7 +25,7 @@ namespace RendaVex
             this.applicationWord = application;
             // Makes the host application reachable through TCDataStore before the cache and
             // folders are set up.
-            Galsator.Common.Helpers.TCDataStore.applicationWord = application;
+            TCDataStore.applicationWord = application;
             CacheManager.getInstance();
             this.initializeInstance();
         }
@@ -34,7 +33,7 @@ namespace RendaVex
         private Integration(Microsoft.Office.Interop.Excel._Application application)
         {
             this.applicationExcel = application;
-            Galsator.Common.Helpers.TCDataStore.applicationExcel = application;
+            TCDataStore.applicationExcel = application;
             CacheManager.getInstance();
             this.initializeInstance();
         }
@@ -42,7 +41,7 @@ namespace RendaVex
         private Integration(Microsoft.Office.Interop.PowerPoint._Application application)
         {
             this.applicationPpt = application;
-            Galsator.Common.Helpers.TCDataStore.applicationPpt = application;
+            TCDataStore.applicationPpt = application;
             CacheManager.getInstance();
             this.initializeInstance();
         }
@@ -116,7 +115,7 @@ namespace RendaVex
                     }
                     Process.Start(url);
                 }
-                catch (System.ComponentModel.Win32Exception w32e)
+                catch (Win32Exception w32e)
                 {
                     // Only the WINDOWS_FILE_NOT_FOUND code shows a message; other Win32Exception
                     // codes end here silently.
@@ -143,9 +142,9 @@ namespace RendaVex
             {
                 string homeDirectory = Galsator.Common.Helpers.Global.WorkingPath;
 
-                if (!System.IO.Directory.Exists(homeDirectory))
+                if (!Directory.Exists(homeDirectory))
                 {
-                    System.IO.Directory.CreateDirectory(homeDirectory);
+                    Directory.CreateDirectory(homeDirectory);
                     directoryState++;
                 }
 
@@ -153,9 +152,9 @@ namespace RendaVex
                 // to sit inside it.
                 string tcDirectory = Galsator.Common.Helpers.Global.WorkingPath + "Galsator";
 
-                if (!System.IO.Directory.Exists(tcDirectory))
+                if (!Directory.Exists(tcDirectory))
                 {
-                    System.IO.Directory.CreateDirectory(tcDirectory);
+                    Directory.CreateDirectory(tcDirectory);
                     directoryState++;
                 }
             }
@@ -189,7 +188,7 @@ namespace RendaVex
 
         public string getTeamConnectURL(string projectKey = null)
         {
-            string teamConnectURL = Galsator.Common.Helpers.UserSettings.getInstance().Url;
+            string teamConnectURL = UserSettings.getInstance().Url;
             if ((projectKey != null) && teamConnectURL.Length > 0)
             {
                 if (teamConnectURL.Contains("login"))
@@ -245,7 +244,7 @@ namespace RendaVex
 
                         case ADXOfficeHostApp.ohaPowerPoint:
                             // Arguments are ReadOnly, Untitled false and WithWindow true.
-                            ApplicationPpt().Presentations.Open(filePath, readOnly ? Microsoft.Office.Core.MsoTriState.msoTrue : Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue);
+                            ApplicationPpt().Presentations.Open(filePath, readOnly ? MsoTriState.msoTrue : MsoTriState.msoFalse, MsoTriState.msoFalse, MsoTriState.msoTrue);
                             break;
 
                         default:
@@ -356,7 +355,7 @@ namespace RendaVex
                     break;
 
                 case ADXOfficeHostApp.ohaPowerPoint:
-                    ApplicationPpt().ActivePresentation.Saved = Microsoft.Office.Core.MsoTriState.msoTrue;
+                    ApplicationPpt().ActivePresentation.Saved = MsoTriState.msoTrue;
                     ApplicationPpt().ActivePresentation.Close();
                     break;
 
