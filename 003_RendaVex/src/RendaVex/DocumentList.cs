@@ -177,8 +177,8 @@ namespace RendaVex
         {
             if (data.GetDataPresent(DataFormats.FileDrop))
             {
-                var folderDrop = data.GetData(DataFormats.FileDrop) as string[];
-                return folderDrop.Length;
+                var droppedFiles = data.GetData(DataFormats.FileDrop) as string[];
+                return droppedFiles.Length;
             }
             return 0;
         }
@@ -195,10 +195,7 @@ namespace RendaVex
         {
             base.OnColumnReordered(e);
 
-            String header = e.Header.Text;
-            int oldDisplayIndex = e.OldDisplayIndex;
-            int newDisplayIndex = e.NewDisplayIndex;
-            UserSettings.getInstance().adjustColumnIndices(header, oldDisplayIndex, newDisplayIndex);
+            UserSettings.getInstance().adjustColumnIndices(e.Header.Text, e.OldDisplayIndex, e.NewDisplayIndex);
         }
 
         protected override void OnColumnWidthChanged(ColumnWidthChangedEventArgs e)
@@ -208,9 +205,9 @@ namespace RendaVex
             ColumnHeaderExt columnHeader = Columns[e.ColumnIndex] as ColumnHeaderExt;
             // Widths in settings are keyed by header text. The stored width is written only when
             // it differs.
-            if (columnHeader.Width != ((ColumnHeader)userSettings.ColumnHeaders[columnHeader.Text]).Width)
+            if (columnHeader.Width != userSettings.ColumnHeaders[columnHeader.Text].Width)
             {
-                ((ColumnHeader)userSettings.ColumnHeaders[columnHeader.Text]).Width = columnHeader.Width;
+                userSettings.ColumnHeaders[columnHeader.Text].Width = columnHeader.Width;
             }
         }
 
@@ -254,7 +251,7 @@ namespace RendaVex
 
             foreach (FileObject file in versions)
             {
-                ext = System.IO.Path.GetExtension(file.Name)?? null;
+                ext = System.IO.Path.GetExtension(file.Name);
                 var fieldMap = new FileFieldDictionaryBuilder(file, Columns).Build();
                 var lvsi = createLvsiList(fieldMap);
                 // The lookup uses the lowercased extension. An unknown extension leaves iconIndex
@@ -278,9 +275,9 @@ namespace RendaVex
         /// Yields one string per column, in Columns order, to match subitem order. Fields with no
         /// value become a single space.
         /// </summary>
-        private List<string> createLvsiList(System.Collections.Generic.Dictionary<string, string> docFields)
+        private List<string> createLvsiList(Dictionary<string, string> docFields)
         {
-            var lvsi = new System.Collections.Generic.List<string>();
+            var lvsi = new List<string>();
             foreach (ColumnHeaderExt col in Columns)
             {
                 string item = null;
