@@ -494,10 +494,10 @@ namespace RendaVex
         {
             // Settings are persisted before the pane instance is destroyed.
             UserSettings.getInstance().save(true);
-            savePaneSizeSettingsToIni();
+            savePaneSizeSettings();
         }
 
-        private void savePaneSizeSettingsToIni()
+        private void savePaneSizeSettings()
         {
             // The width is taken from the static paneWidth and written only when it differs from
             // the pane's current width.
