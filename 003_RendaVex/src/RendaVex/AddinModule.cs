@@ -1006,11 +1006,9 @@ namespace RendaVex
         private void LoadAuthenticateWindow()
         {
             var settings = UserSettings.getInstance();
-            // This local form shadows the ribbon button field; the button is reached below through
-            // this.auth.
-            Form auth = new frmAuthentication(officeService);
-            auth.StartPosition = FormStartPosition.CenterScreen;
-            auth.ShowDialog();
+            Form authenticationWindow = new frmAuthentication(officeService);
+            authenticationWindow.StartPosition = FormStartPosition.CenterScreen;
+            authenticationWindow.ShowDialog();
             // Success is judged by whether a token was stored, not by the dialog result.
             if (string.IsNullOrWhiteSpace(settings.AccessToken))
             {
