@@ -828,12 +828,11 @@ namespace RendaVex
             if (frmProjects != null && officeService.GetSettings() != null)
             {
                 var currentDocument = Integration.getCurrentDocumentFullName();
-                var sessionDocumentsPath = Global.SessionDocumentsPath;
                 // Documents opened from the session folder are written back in place when
                 // versioning is off. Every other case, including versioned servers, goes through
                 // the save dialog. The path test is a plain case-sensitive substring match.
                 if (officeService.GetSettings().VersionsEnabled == false &&
-                    !string.IsNullOrWhiteSpace(currentDocument) && currentDocument.Contains(sessionDocumentsPath))
+                    !string.IsNullOrWhiteSpace(currentDocument) && currentDocument.Contains(Global.SessionDocumentsPath))
                 {
                     //retrieve the unique key of the document that is open.
                     var lastIndex = currentDocument.LastIndexOf("\\");
@@ -853,8 +852,7 @@ namespace RendaVex
                     try
                     {
                         var fileObject = officeService.GetFile(uniqueKey, false);
-                        var folderId = fileObject.FolderId;
-                        if (Convert.ToBoolean(officeService.GetFolder(folderId).readOnly))
+                        if (Convert.ToBoolean(officeService.GetFolder(fileObject.FolderId).readOnly))
                         {
                             MessageBox.Show("The selected folder is read only");
                         }
@@ -1130,8 +1128,7 @@ namespace RendaVex
             if (!string.IsNullOrWhiteSpace(settings.AccessToken))
             {
                 // Bug #25020 - Give prompt while logging out.
-                DialogResult result = MessageBox.Show("Are you sure you want to log out?", "Logout", MessageBoxButtons.OKCancel);
-                if (result == DialogResult.OK)
+                if (MessageBox.Show("Are you sure you want to log out?", "Logout", MessageBoxButtons.OKCancel) == DialogResult.OK)
                 {
                     // Logout clears and persists the token, then pushes it into the service so
                     // later calls go out without it. The login dialog is shown straight after.
