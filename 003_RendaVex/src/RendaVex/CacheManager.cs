@@ -22,7 +22,7 @@ namespace RendaVex
 
         #region Variables
 
-        private static CacheManager local;
+        private static CacheManager instance;
         public Controller controller;
         private ServerSideSettings serverSideSettings { get; set; }
         private string userContactUniqueKey { get; set; }
@@ -41,11 +41,11 @@ namespace RendaVex
         /// </summary>
         public static CacheManager getInstance()
         {
-            if (local == null)
+            if (instance == null)
             {
-                local = new CacheManager();
+                instance = new CacheManager();
             }
-            return local;
+            return instance;
         }
 
         private CacheManager()
