@@ -138,13 +138,13 @@ namespace RendaVex
         /// <summary>
         /// Nothing is uploaded when no target folder was found.
         /// </summary>
-        private void processDocumentItem(string documentName, FolderObject targetFolder)
+        private void processDocumentItem(string documentPath, FolderObject targetFolder)
         {
             if (targetFolder != null)
             {
                 DocumentManager documentManager = new DocumentManager(officeService);
                 
-                documentManager.addToFolder(documentName, targetFolder,documentName);
+                documentManager.addToFolder(documentPath, targetFolder,documentPath);
             }
         }
         /// <summary>
