@@ -85,9 +85,9 @@ namespace SeldaNix.Helpers
                     Mode = CipherMode.ECB,
                     Padding = PaddingMode.PKCS7
                 };
-                var descEncryptor = tdes.CreateEncryptor();
+                var desEncryptor = tdes.CreateEncryptor();
 
-                var result = descEncryptor.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+                var result = desEncryptor.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
                 tdes.Clear();
                 return result;
             }
