@@ -37,7 +37,6 @@ namespace RendaVex
 
         public static List<string> expanded = new List<string>();
         private CacheManager cacheManager;
-        private dynamic formGeneral;
         private frmProjects projectsForm;
         private DocumentList documentListView;
         private string searchText;
@@ -280,7 +279,6 @@ namespace RendaVex
             if (!(AddinModule.CurrentInstance.tvProject.cacheManager == null))
             {
                 this.projectsForm = AddinModule.CurrentInstance.frmProjects;
-                this.formGeneral = AddinModule.CurrentInstance.frmProjects;
                 this.cacheManager = AddinModule.CurrentInstance.tvProject.cacheManager;
                 this.documentListView = AddinModule.CurrentInstance.tvProject.documentListView;
                 this.TreeViewNodeSorter = new NodeSorter();
@@ -288,7 +286,6 @@ namespace RendaVex
             else
             {
                 this.projectsForm = form;
-                this.formGeneral = form;
                 this.cacheManager = form.cacheManager;
                 this.documentListView = form.documentListView;
                 this.TreeViewNodeSorter = new NodeSorter();
